@@ -1,4 +1,4 @@
-using TELTATRO.CRUD.DataAccess;
+using TELTATRO.UI.Core.DataAccess;
 using TELTATRO.UI.Components.InputComponents;
 using TELTATRO.Data.Core.Dictionaries;
 using TELTATRO.Common.ErrorHandling.Exceptions;
@@ -10,8 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TELTATRO.Common.Commands;
-using TELTATRO.Common.Extensions;
 using Microsoft.AspNetCore.Http;
 using TELTATRO.Common.OtherExtensions;
 using TELTATRO.UI.Core.Model;

@@ -4,10 +4,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using TELTATRO.Common.ErrorHandling.Exceptions;
 using TELTATRO.Common.Logging;
 using Syncfusion.Blazor.DropDowns;
-using TELTATRO.CRUD.DataAccess;
+using TELTATRO.UI.Core.DataAccess;
 using System.Linq.Expressions;
-using TELTATRO.Common.Dictionaries;
-using TELTATRO.Common.Strings;
 using TELTATRO.Data.Core.Dictionaries;
 using TELTATRO.UI.Core.Model;
 using TELTATRO.UI.Core.Extensions;
@@ -408,6 +406,10 @@ namespace TELTATRO.UI.Components
                 builder.AddAttribute(7, "ValueExpression", (Expression<Func<string>>)(() => _selectedValue));
                 builder.AddAttribute(8, "ChildContent", (RenderFragment)(content =>
                 {
+                    // A pick reaches the handlers and ValueChanged through ChangeDropdownValue.
+                    content.OpenComponent<ComboBoxEvents<string, DefinedListItem>>(22);
+                    content.AddAttribute(23, "ValueChange", EventCallback.Factory.Create<ChangeEventArgs<string, DefinedListItem>>(this, ChangeDropdownValue));
+                    content.CloseComponent();
                     if (AllowGrouping)
                     {
                         // The grouping and non-grouping branches use separate sequence numbers so

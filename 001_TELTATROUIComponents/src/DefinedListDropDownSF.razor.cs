@@ -1,8 +1,7 @@
 using TELTATRO.Common.Logging;
 using TELTATRO.Common.OtherExtensions;
 using TELTATRO.Common.SimpleLogging;
-using TELTATRO.CRUD.DataAccess;
-using TELTATRO.CRUD.DataAccess.Abstractions;
+using TELTATRO.UI.Core.DataAccess;
 using TELTATRO.Data.Core.Dictionaries;
 using TELTATRO.UI.Core;
 using TELTATRO.UI.Core.Extensions;

@@ -1,4 +1,4 @@
-using TELTATRO.CRUD.DataAccess;
+using TELTATRO.UI.Core.DataAccess;
 using TELTATRO.Data.Core.Dictionaries;
 using TELTATRO.Common.ErrorHandling.Exceptions;
 using TELTATRO.Common.Logging;

@@ -28,7 +28,7 @@ namespace TELTATRO.UI.Components
         public Common.Logging.IEventLogger EventLogger { get; set; }
 
         [Inject]
-        public CRUD.DataAccess.IDataListQuery DataListQuery { get; set; }
+        public Core.DataAccess.IDataListQuery DataListQuery { get; set; }
         #endregion
 
         #region Parameters

@@ -1,4 +1,4 @@
-using TELTATRO.CRUD.DataAccess;
+using TELTATRO.UI.Core.DataAccess;
 using TELTATRO.Common.Logging;
 using TELTATRO.Common.OtherExtensions;
 using TELTATRO.Data.Core.Dictionaries;

@@ -7,8 +7,7 @@ using TELTATRO.Data.Core.Dictionaries;
 using TELTATRO.UI.Components.Events;
 using TELTATRO.UI.Components.InputComponents;
 using TELTATRO.UI.Components.Validators;
-using TELTATRO.UI.Core.ClientErrors;
-using TELTATRO.UI.Core.Extensions;
+using TELTATRO.UI.Components.Extensions;
 using TELTATRO.UI.Core.Model;
 using TELTATRO.UI.Core.Model.FieldDefinitions;
 using Microsoft.AspNetCore.Components;
@@ -183,7 +182,7 @@ public class GenericRecordForm : ComponentBase
          // keeps the submitted values after the reset.
          ResetFields();
       }
-      catch (Common.ErrorHandling.Exceptions.CouldNotConnectException)
+      catch (Core.Exceptions.CouldNotConnectException)
       {
          // The wrapped exception takes the friendly-message branch of HandleExceptionAsync, so
          // this path shows the text as Error and leaves ShowReloadError unset. OnException
@@ -306,7 +305,7 @@ public class GenericRecordForm : ComponentBase
       {
          Error = ex.Message;
       }
-      else if (ex is Common.ErrorHandling.Exceptions.CouldNotConnectException)
+      else if (ex is Core.Exceptions.CouldNotConnectException)
       {
          // The reload link appears only for a CouldNotConnectException that reaches here directly,
          // for example one reported by a child input through OnException. Error keeps whatever it
@@ -368,7 +367,7 @@ public class GenericRecordForm : ComponentBase
         __builder.AddComponentParameter(21, "novalidate", (object) true);
         __builder.AddAttribute(22, "ChildContent", (RenderFragment<EditContext>) (context => (__builder2) =>
     {
-      SelectListFieldDefinition by = default;
+      ForeignKeyFieldDefinition by = default;
       __builder2.OpenComponent<TELTATRO.UI.Components.Validators.CustomValidator>(23);
       __builder2.AddComponentReferenceCapture(24, __value => {
         this.CustomValidator = (global::TELTATRO.UI.Components.Validators.CustomValidator) __value;
@@ -445,9 +444,9 @@ public class GenericRecordForm : ComponentBase
                   __builder2.AddComponentParameter(56, "For", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(editField.Name));
                   __builder2.CloseComponent();
                 }
-                else if (editField.IsForeignKey && editField.FieldDefinition is SelectListFieldDefinition)
+                else if (editField.IsForeignKey && editField.FieldDefinition is ForeignKeyFieldDefinition)
                 {
-                  by = (SelectListFieldDefinition) editField.FieldDefinition;
+                  by = (ForeignKeyFieldDefinition) editField.FieldDefinition;
                   __builder2.OpenComponent<DropDown>(57);
                   __builder2.AddComponentParameter(58, "ID", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>("data_" + editField.SimplifiedName + "-" + this.ComponentID));
                   __builder2.AddComponentParameter(59, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Record[editField.Name]));

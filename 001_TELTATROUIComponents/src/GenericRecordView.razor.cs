@@ -1,4 +1,4 @@
-using TELTATRO.UI.Core.Extensions;
+using TELTATRO.UI.Components.Extensions;
 using TELTATRO.UI.Core.Model;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;

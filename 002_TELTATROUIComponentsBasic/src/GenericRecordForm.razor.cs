@@ -1,12 +1,11 @@
 using TELTATRO.Common.ErrorHandling.Exceptions;
 using TELTATRO.Common.OtherExtensions;
-using TELTATRO.Common.Tracing;
 using TELTATRO.Data.Core.Dictionaries;
-using TELTATRO.UI.Components.Basic.Events;
-using TELTATRO.UI.Components.Basic.InputComponents;
+using TELTATRO.UI.Components.Events;
+using TELTATRO.UI.Components.Extensions;
+using TELTATRO.UI.Components.InputComponents;
 using TELTATRO.UI.Components.Basic.Validators;
-using TELTATRO.UI.Core.Configuration;
-using TELTATRO.UI.Core.Extensions;
+using TELTATRO.UI.Core.Exceptions;
 using TELTATRO.UI.Core.Model;
 using TELTATRO.UI.Core.Model.FieldDefinitions;
 using Microsoft.AspNetCore.Components;

@@ -1,4 +1,4 @@
-using TELTATRO.UI.Core.Extensions;
+using TELTATRO.UI.Components.Extensions;
 using TELTATRO.UI.Core.Model;
 using TELTATRO.UI.Core.Model.FieldDefinitions;
 using Microsoft.AspNetCore.Components;
@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using System.Diagnostics.CodeAnalysis;
 using TELTATRO.Common.OtherExtensions;
-using TELTATRO.UI.Components.Basic.InputComponents;
+using TELTATRO.UI.Components.InputComponents;
 using Microsoft.AspNetCore.Components.Forms;
 
 namespace TELTATRO.UI.Components.Basic;
@@ -163,7 +163,7 @@ public class GenericRecordView : ComponentBase
                         {
                             __builder.AddContent(34, Record[viewField.Name]);
                         }
-                        else if (viewField.FieldDefinition is SelectListFieldDefinition)
+                        else if (viewField.FieldDefinition is ForeignKeyFieldDefinition)
                         {
                             __builder.AddContent(35, Record[viewField.Name]);
                         }
@@ -173,10 +173,6 @@ public class GenericRecordView : ComponentBase
                             __builder.AddAttribute(37, "ID", "data_" + viewField.SimplifiedName + "-" + ComponentID);
                             __builder.AddAttribute(38, "Value", "Record[viewField.Name]");
                             __builder.CloseElement();
-                            __builder.AddMarkupContent(39, "\n                                            ");
-                            __builder.OpenComponent<FieldValidationMessage>(40);
-                            __builder.AddComponentParameter(41, "For", viewField.Name);
-                            __builder.CloseComponent();
                         }
                         else if (viewField.FieldDefinition is NumberFieldDefinition)
                         {

@@ -1,5 +1,6 @@
 using System.Net.Http;
 using TELTATRO.Data.Core.QueryParameters;
+using TELTATRO.UI.Core.DataAccess;
 using TELTATRO.UI.DataAccess.Extensions;
 using Newtonsoft.Json;
 
@@ -19,14 +20,14 @@ public class DataListQuery : IDataListQuery
         _httpClient = httpClient;
     }
 
-    public async Task<ColumnDefinition[]> GetColumnDefinitions(string dataListCatalogName, string dataListName)
+    public async Task<Core.DataAccess.ColumnDefinition[]> GetColumnDefinitions(string dataListCatalogName, string dataListName)
     {
         var responseMessage = await _httpClient.GetAsync(
             $"catalogs/{dataListCatalogName}/datalists/{dataListName}/columnDefinitions");
 
         await responseMessage.EnsureSuccessAsync();
 
-        var body = await responseMessage.ReadContentAs<ColumnDefinition[]>();
+        var body = await responseMessage.ReadContentAs<Core.DataAccess.ColumnDefinition[]>();
 
         return body;
     }

@@ -1,3 +1,4 @@
+using TELTATRO.UI.Core.DataAccess;
 using TELTATRO.UI.DataAccess.Extensions;
 
 namespace TELTATRO.UI.DataAccess;

@@ -1,6 +1,7 @@
 using TELTATRO.Common.Logging;
 using TELTATRO.Common.SimpleLogging.Console;
 using TELTATRO.UI.Components.Configuration;
+using TELTATRO.UI.DataAccess.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 
@@ -27,6 +28,11 @@ public static class ServiceCollectionExtensions
         // TryAdd keeps any IErrorLogger the host registered earlier, so the console logger is only
         // a fallback.
         services.TryAddSingleton<IErrorLogger, ConsoleErrorLogger>();
+        services.TryAddSingleton<IEventLogger, ConsoleErrorLogger>();
+
+        // The defined-list components read through IDataListQuery; the host saves through
+        // IDataListWrite.
+        services.AddDataListAccess();
 
         return services;
     }

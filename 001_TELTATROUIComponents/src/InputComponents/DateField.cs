@@ -25,7 +25,7 @@ public class DateField : InputFieldBase<DateTime?>
     {
         // _origDate is captured once in OnInitialized, so later parameter changes do not move the
         // revert target.
-        if (Value != (DateTime?)_origDate)
+        if ((DateTime?)Value != (DateTime?)_origDate)
             CurrentValue = (DateTime?)_origDate;
     }
 

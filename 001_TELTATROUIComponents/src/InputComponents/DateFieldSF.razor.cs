@@ -190,4 +190,22 @@ public partial class DateFieldSF<TValue> : ComponentBase
         // "x" and "" give "x".
         return string.Join(" ", cssClasses.Where(s => !string.IsNullOrWhiteSpace(s)));
     }
+
+    /// <summary>
+    /// Applies the picker's rules: a date before EffectiveMin becomes EffectiveMin and one after
+    /// EffectiveMax becomes EffectiveMax; an empty value stays empty.
+    /// </summary>
+    private TValue Normalize(TValue value)
+    {
+        if (value is not DateTime date) return value;
+
+        DateTime normalized = date < EffectiveMin ? EffectiveMin : date > EffectiveMax ? EffectiveMax : date;
+        return (TValue)(object)normalized;
+    }
+
+    /// <summary>
+    /// The host must hear of the normalized value only when normalizing changed what it holds.
+    /// </summary>
+    private static bool NeedsNormalizationPushback(TValue hostValue, TValue normalizedValue) =>
+        !EqualityComparer<TValue>.Default.Equals(hostValue, normalizedValue);
 }

@@ -119,7 +119,7 @@ namespace TELTATRO.UI.Components.InputComponents
             // The uploader shrinks to col-10 whenever the col-2 preview is present, so the two
             // always fill the 12-column row together.
             __builder.AddAttribute(22, "CssClass", HasImage() ? "col-10 uploader" : "col-12 uploader");
-            __builder.AddAttribute(23, "Multiple", "false");
+            __builder.AddAttribute(23, "Multiple", false);
             __builder.AddAttribute(24, "ShowFileList", false);
             __builder.AddAttribute(25, "AllowedExtensions", ".jpg,.jpeg,.png,.gif,.tif,.tiff,.bmp");
             __builder.AddAttribute(26, "ChildContent", (RenderFragment)((__builder2) => {

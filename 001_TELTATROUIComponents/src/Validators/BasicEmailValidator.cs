@@ -18,7 +18,7 @@ public class BasicEmailValidator
         _validationOptions = _emailValidation.NoConnectOptions;
     }
 
-    public (bool isValid, string userMessage) IsValid(string email)
+    public (bool IsValid, string UserMessage) IsValid(string email)
     {
         // Returns the library's verdict together with a message meant for display to the user.
         var result = _emailValidation.ValidEmail(email, _validationOptions);

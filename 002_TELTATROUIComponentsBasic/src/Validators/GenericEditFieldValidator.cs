@@ -1,5 +1,5 @@
 using TELTATRO.Common.OtherExtensions;
-using TELTATRO.Common.Validation;
+using TELTATRO.UI.Components.Validators;
 using TELTATRO.UI.Core.Model;
 using TELTATRO.UI.Core.Model.FieldDefinitions;
 using System.Text.RegularExpressions;
@@ -35,8 +35,8 @@ public class GenericEditFieldValidator
         // later checks.
         if (editField.FieldDefinition.InputType == DataInputType.Email)
         {
-            var validationResult = BasicEmailValidator.IsValid(inputValue as string);
-            if (!validationResult.valid)
+            var validationResult = new BasicEmailValidator().IsValid(inputValue as string);
+            if (!validationResult.IsValid)
             {
                 return validationResult;
             }

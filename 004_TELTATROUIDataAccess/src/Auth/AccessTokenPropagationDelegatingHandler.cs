@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using TELTATRO.ServiceInfrastructure;
 using TELTATRO.ServiceInfrastructure.Configuration;
-using TELTATRO.ServiceInfrastructure.Logging;
+using TELTATRO.Common.Logging;
 using TELTATRO.WebInfrastructure.Auth;
 using Microsoft.Extensions.Primitives;
 

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using TELTATRO.ServiceInfrastructure.ErrorHandling;
-using TELTATRO.ServiceInfrastructure.ErrorHandling.Exceptions;
+using TELTATRO.Common.ErrorHandling.Exceptions;
 
 namespace TELTATRO.UI.DataAccess.Extensions;
 

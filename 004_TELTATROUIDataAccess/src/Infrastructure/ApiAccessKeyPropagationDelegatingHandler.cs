@@ -3,7 +3,6 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using TELTATRO.ServiceInfrastructure.Configuration;
-using TELTATRO.UI.DataAccess.Exceptions;
 
 namespace TELTATRO.UI.DataAccess.Infrastructure;
 

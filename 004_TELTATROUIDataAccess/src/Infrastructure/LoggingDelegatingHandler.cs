@@ -2,7 +2,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
-using TELTATRO.UI.DataAccess.Exceptions;
+using TELTATRO.UI.Core.Exceptions;
 using TELTATRO.UI.DataAccess.Extensions;
 using Microsoft.Extensions.Logging;
 

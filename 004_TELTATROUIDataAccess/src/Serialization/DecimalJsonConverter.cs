@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using Newtonsoft.Json;
-using TELTATRO.ServiceInfrastructure.OtherExtensions;
+using TELTATRO.Common.OtherExtensions;
 
 namespace TELTATRO.UI.DataAccess.Serialization;
 

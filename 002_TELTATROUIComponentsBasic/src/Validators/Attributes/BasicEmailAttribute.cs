@@ -1,4 +1,4 @@
-using TELTATRO.Common.Validation;
+using TELTATRO.UI.Components.Validators;
 using System.ComponentModel.DataAnnotations;
 
 namespace TELTATRO.UI.Components.Basic.Validators.Attributes;
@@ -11,7 +11,7 @@ public class BasicEmailAttribute : ValidationAttribute
         // Null, empty or non-string values pass; combine this with [Required] to demand a value.
         if (string.IsNullOrEmpty(value as string)) return true;
 
-        var result = BasicEmailValidator.IsValid(value as string).valid;
+        var result = new BasicEmailValidator().IsValid(value as string).IsValid;
         return result;
     }
 }
