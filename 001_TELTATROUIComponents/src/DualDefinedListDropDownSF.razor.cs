@@ -326,6 +326,7 @@ namespace TELTATRO.UI.Components
 
                 // Update dropdown2 items and reset the selected value to empty
                 await BindItem2DropDownOptions();
+                _selectedItem2Value = string.Empty;
                 // The combined value is emptied, so the parent never keeps an option that belonged
                 // to the previous group.
                 Value = "";
