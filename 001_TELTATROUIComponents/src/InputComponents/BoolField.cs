@@ -50,7 +50,7 @@ public class BoolField : InputFieldBase<bool?>
         {
             // Errors, including the ArgumentException above, are routed to OnException, so the
             // base parameters are then never applied.
-            await OnException.InvokeAsync(ex);
+            await parameters.GetValueOrDefault(nameof(OnException), OnException).InvokeAsync(ex);
         }
         
     }

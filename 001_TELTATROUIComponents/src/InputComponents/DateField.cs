@@ -57,7 +57,8 @@ public class DateField : InputFieldBase<DateTime?>
         }
         catch (Exception ex)
         {
-            await OnException.InvokeAsync(ex);
+            // The parameters are not applied yet, so the OnException they carry is used.
+            await parameters.GetValueOrDefault(nameof(OnException), OnException).InvokeAsync(ex);
         }
     }
 
