@@ -247,7 +247,7 @@ namespace Syncfusion.Blazor.DropDowns
         /// </summary>
         private Task OnChange(ChangeEventArgs e)
         {
-            var picked = ((string[])e.Value).Where(v => !string.IsNullOrEmpty(v)).ToArray();
+            var picked = ((IEnumerable<object>)e.Value).OfType<string>().Where(v => v.Length > 0).ToArray();
             var value = (TValue)(object)picked;
             return Raise(value, new MultiSelectChangeEventArgs<TValue> { Value = value });
         }
