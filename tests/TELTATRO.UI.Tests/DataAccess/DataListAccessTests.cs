@@ -1,8 +1,10 @@
 using Microsoft.Extensions.DependencyInjection;
 using TELTATRO.Common.ErrorHandling.Exceptions;
+using TELTATRO.Data.Core.QueryParameters;
 using TELTATRO.ServiceInfrastructure.ErrorHandling.Exceptions;
 using TELTATRO.UI.Core.DataAccess;
 using TELTATRO.UI.Core.Exceptions;
+using TELTATRO.UI.DataAccess;
 
 namespace TELTATRO.UI.Tests.DataAccess;
 
@@ -30,6 +32,10 @@ public class DataListAccessTests(CrudServiceFixture crud)
         Assert.Equal(["Alan", "Grace"], older.Select(r => r["FirstName"]));
 
         Assert.Equal(3, await query.GetScalarAsync<int>(Catalog, "SELECT COUNT(*) FROM Contact WHERE FriendlyID LIKE 'C%'"));
+
+        var filter = new DataListItemsFilter { FieldValues = { ["DefinedListType"] = "Color", ["DefinedListDefault"] = true } };
+        var defaultColor = await ((DataListQuery)query).GetDataList(Catalog, "DefinedList", filter);
+        Assert.Equal("G", Assert.Single(defaultColor)["DefinedListValue"]);
 
         var referrers = await query.GetQuickViewReferencedItems("Contact", "ContactID", Catalog);
         Assert.Equal("C001", Assert.Single(referrers)["FriendlyID"]);

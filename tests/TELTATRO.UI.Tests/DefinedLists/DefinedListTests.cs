@@ -200,7 +200,7 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
         Assert.Equal(["Red", "Blue"], Texts(cut.FindAll("option[selected]")));
 
         cut.Find("select").Change(new[] { "G", "R", "B" });
-        Assert.Equal(["B,R,G"], _values);
+        cut.WaitForAssertion(() => Assert.Equal(["B,R,G"], _values), Wait);
 
         var retired = Render<DefinedListMultiSelectSF>(p => p.Add(l => l.DataStoreName, Demo).Add(l => l.DefinedListType, "Color").Add(l => l.Value, "XX,G"));
         retired.WaitForAssertion(() => Assert.Equal(["XX (no longer offered)", "Green", "Red", "Blue"], Texts(retired.FindAll("option"))), Wait);
@@ -217,8 +217,11 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
     {
         var cut = RenderComponent(dual, ("DataStoreName", Demo), ("DefinedListType", "Region"), ("GroupByFieldName", "DefinedListValue"),
             ("ValueChanged", Callback<string>(_values.Add)));
-        cut.WaitForAssertion(() => Assert.Equal(["South_East"], _values), Wait);
-        Assert.Equal(["North", "South"], Texts(cut.FindAll("option").Take(2)));
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Equal(["South_East"], _values);
+            Assert.Equal(["North", "South"], Texts(cut.FindAll("option").Take(2)));
+        }, Wait);
 
         var bound = RenderComponent(dual, ("DataStoreName", Demo), ("DefinedListType", "Region"), ("GroupByFieldName", "DefinedListValue"),
             ("Value", "North_West"), ("ValueChanged", Callback<string>(_values.Add)));
@@ -227,11 +230,11 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
         Assert.Single(_values);
 
         bound.FindAll("select, input")[0].Change("South");
-        Assert.Equal("", _values.Last());
+        bound.WaitForAssertion(() => Assert.Equal("", _values.Last()), Wait);
         Assert.Equal("", bound.FindAll("select, input")[1].GetAttribute("value") ?? "");
 
         bound.FindAll("select, input")[1].Change("West");
-        Assert.Equal("South_West", _values.Last());
+        bound.WaitForAssertion(() => Assert.Equal("South_West", _values.Last()), Wait);
     }
 
     [Fact]
@@ -244,13 +247,13 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
         cut.Find("input").Change(" germany ");
         cut.Find("input").Change("Atlantis");
 
-        Assert.Equal(["DE", "Atlantis"], _values);
-        Assert.Equal("Atlantis", cut.Find("option").GetAttribute("value"));
+        cut.WaitForAssertion(() => Assert.Equal(["DE", "Atlantis"], _values), Wait);
+        cut.WaitForAssertion(() => Assert.Equal("Atlantis", cut.Find("option").GetAttribute("value")), Wait);
 
         var external = Render<DefinedListEntrySF>(p => p.Add(e => e.DataStoreName, Demo).Add(e => e.DefinedListType, "Country")
             .Add(e => e.BindExternalSystemID, true).Add(e => e.ValueChanged, v => _values.Add(v)));
         external.WaitForAssertion(() => Assert.Equal(3, external.FindAll("option").Count), Wait);
         external.Find("input").Change("Germany");
-        Assert.Equal("276", _values.Last());
+        external.WaitForAssertion(() => Assert.Equal("276", _values.Last()), Wait);
     }
 }
