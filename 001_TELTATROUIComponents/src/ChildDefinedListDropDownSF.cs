@@ -47,8 +47,9 @@ namespace TELTATRO.UI.Components
         private async Task OnParentValueChanged(DefinedListItem e)
         {
             // The child list type is the parent's type joined by an underscore to the chosen
-            // parent value, e.g. parent "Country" with value "US" gives "Country_US".
-            DefinedListType = $"{_parent.DefinedListType}_{e.DefinedListValue}";
+            // parent value, e.g. parent "Country" with value "US" gives "Country_US". No parent
+            // item (the blank option) leaves it blank, so the list empties and is disabled.
+            DefinedListType = e == null ? null : $"{_parent.DefinedListType}_{e.DefinedListValue}";
 
             await RebuildDropDownOptions();
            

@@ -140,6 +140,7 @@ namespace TELTATRO.UI.Components
                             isSelected = true;
                         }
 
+                        // The default item is chosen only while no value is bound.
                         bool isDefaultValue = SafeDictionaryValues.GetSafeBooleanValue(definedListItem, "DefinedListDefault") ?? false;
 
                         Items.Add(new DefinedListItem
@@ -151,7 +152,7 @@ namespace TELTATRO.UI.Components
                             DefinedListDefault = isDefaultValue,
                             DefinedListSort = SafeDictionaryValues.GetSafeIntValue(definedListItem, "DefinedListSort"),
 
-                            Selected = isSelected || isDefaultValue
+                            Selected = isSelected || (isDefaultValue && string.IsNullOrWhiteSpace(Value?.ToString()))
                         });
                     }
 

@@ -155,7 +155,7 @@ namespace TELTATRO.UI.Components
 
         /// <summary>
         /// Backing value of the combo box, stored as a DefinedListValue. It stays at the last
-        /// selected or default value until a new selection replaces it.
+        /// selected or default value until a new selection or a rebuild replaces it.
         /// </summary>
         private string _selectedValue = string.Empty;
 
@@ -223,8 +223,9 @@ namespace TELTATRO.UI.Components
             try
             {
                 // Replaced rather than cleared, so a failed query leaves an empty list and not the
-                // items from an earlier load.
+                // items from an earlier load, nor their selection.
                 _items = new List<DefinedListItem>();
+                _selectedValue = string.Empty;
 
                 // Obtem in input definedListType
                 // Carregar de uma tabela da BD os items de acordo com DefinedListType
@@ -246,8 +247,10 @@ namespace TELTATRO.UI.Components
                         if (Value?.ToString() == definedListItem.GetSafeStringValue("DefinedListValue"))
                             isSelected = true;
 
-                        // A missing or unreadable DefinedListDefault counts as not default.
+                        // A missing or unreadable DefinedListDefault counts as not default, and
+                        // the default is chosen only while no value is bound.
                         bool isDefaultValue = definedListItem.GetSafeBooleanValue("DefinedListDefault") ?? false;
+                        bool useDefault = isDefaultValue && string.IsNullOrWhiteSpace(Value?.ToString());
 
                         _items.Add(new DefinedListItem
                         {
@@ -257,7 +260,7 @@ namespace TELTATRO.UI.Components
                             DefinedListType = definedListItem.GetSafeStringValue("DefinedListType"),
                             DefinedListDefault = isDefaultValue,
                             DefinedListSort = definedListItem.GetSafeIntValue("DefinedListSort"),
-                            Selected = (isSelected || isDefaultValue),
+                            Selected = (isSelected || useDefault),
                             GroupByField = !AllowGrouping ? string.Empty : definedListItem.GetSafeStringValue(GroupByFieldName).Split("_")?[0].HumanizeDefinedListItemText()
 
                         });
@@ -265,7 +268,7 @@ namespace TELTATRO.UI.Components
                         // Each matching row overwrites the last, so the last selected or default
                         // row in query order decides the combo value, not the first one in sort
                         // order.
-                        if (isSelected || isDefaultValue)
+                        if (isSelected || useDefault)
                             _selectedValue = definedListItem.GetSafeStringValue("DefinedListValue");
                     }
 

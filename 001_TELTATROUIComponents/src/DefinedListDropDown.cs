@@ -233,6 +233,7 @@ namespace TELTATRO.UI.Components
 
                         bool isDefaultValue = definedListItem.GetSafeBooleanValue("DefinedListDefault") ?? false;
 
+                        // The default item is chosen only while no value is bound.
                         Items.Add(new DefinedListItem
                         {
                             ID = definedListItem.GetSafeStringValue("_id"),
@@ -241,7 +242,7 @@ namespace TELTATRO.UI.Components
                             DefinedListType = definedListItem.GetSafeStringValue("DefinedListType"),
                             DefinedListDefault = isDefaultValue,
                             DefinedListSort = definedListItem.GetSafeIntValue("DefinedListSort"),
-                            Selected = (isSelected || isDefaultValue),
+                            Selected = (isSelected || (isDefaultValue && string.IsNullOrWhiteSpace(value))),
                         });
                     }
 

@@ -228,7 +228,8 @@ namespace TELTATRO.UI.Components
             if (firstRender)
             {
                 await RebuildDropDownOptions();
-
+                // The first render drew the empty list, so the loaded options need one more.
+                StateHasChanged();
             }
             else
             if (_reloadItemsOnSelectionChange) //otherwise, we are using Ajax or other method to load it after the fact and want the select field if it changes.
@@ -389,6 +390,8 @@ namespace TELTATRO.UI.Components
                 // The list is replaced before the query, so until the load finishes the drop down
                 // renders with no options rather than the previous ones.
                 _items = new List<DefinedListItem>();
+                // The selection starts empty too, so a Value the parent cleared is not kept.
+                _selectedValue = string.Empty;
 
                 _isDataLoading = true;
 
@@ -401,6 +404,8 @@ namespace TELTATRO.UI.Components
                     {
                         bool isSelected = Value?.ToString() == SafeDictionaryValues.GetSafeStringValue(definedListItem, "DefinedListValue");
                         bool isDefaultValue = SafeDictionaryValues.GetSafeBooleanValue(definedListItem, "DefinedListDefault").GetValueOrDefault();
+                        // The default item is chosen only while no value is bound.
+                        bool useDefault = isDefaultValue && string.IsNullOrWhiteSpace(Value?.ToString());
 
                         _items.Add(new DefinedListItem()
                         {
@@ -410,13 +415,13 @@ namespace TELTATRO.UI.Components
                             DefinedListType = SafeDictionaryValues.GetSafeStringValue(definedListItem, "DefinedListType"),
                             DefinedListDefault = isDefaultValue,
                             DefinedListSort = SafeDictionaryValues.GetSafeIntValue(definedListItem, "DefinedListSort"),
-                            Selected = isSelected || isDefaultValue,
+                            Selected = isSelected || useDefault,
                             GroupByField = AllowGrouping ? SafeDictionaryValues.GetSafeStringValue(definedListItem, GroupByFieldName).Split("_")?[0].HumanizeDefinedListItemText() : string.Empty
                         });
                         // When several rows are selected or marked default, the last one read
                         // wins, since each match overwrites _selectedValue in query order rather
                         // than sort order.
-                        if (isSelected || isDefaultValue)
+                        if (isSelected || useDefault)
                             _selectedValue = SafeDictionaryValues.GetSafeStringValue(definedListItem, "DefinedListValue");
                     }
                     // Sorting happens after the loop, so the item order seen by the grouping and
@@ -505,6 +510,7 @@ namespace TELTATRO.UI.Components
                 // Value is set locally as well as raised through ValueChanged so OnParametersSet
                 // sees no difference when the parent echoes it back, which avoids a reload.
                 Value = _selectedValue;
+                _newSelection = _selectedValue;
                 await ValueChanged.InvokeAsync(_selectedValue);
             }
         }

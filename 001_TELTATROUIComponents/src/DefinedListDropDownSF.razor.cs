@@ -223,22 +223,23 @@ public partial class DefinedListDropDownSF : ComponentBase
     /// </summary>
     protected async Task RebuildDropDownOptions()
     {
+        // Stops overlapping rebuilds while a query is awaited. A call made during a load is
+        // dropped, not queued, and leaves the running load's flag alone.
+        if (this._isDataLoading)
+        {
+            return;
+        }
+
+        _isDataLoading = true;
+
         try
         {
-            // Stops overlapping rebuilds while a query is awaited. A call made during a load is
-            // dropped, not queued.
-            if (this._isDataLoading)
-            {
-                return;
-            }
-
-            _isDataLoading = true;
-
             // An empty DefinedListType gives an empty list without a query; this is reachable only
             // when RequireDefinedListType is false.
             var itemsRaw = string.IsNullOrWhiteSpace(this.DefinedListType) ? [] : await DataListQuery.GetByFieldValue(DataStoreName, _dataListName, nameof(DefinedListType), DefinedListType);
             var newItems = new List<DefinedListItem>();
-            var newSelectedValue = _selectedValue;
+            // A rebuild starts with no selection, so a Value the parent cleared is not kept.
+            var newSelectedValue = String.Empty;
             if (itemsRaw.Any())
             {
                 foreach (var definedListItem in itemsRaw)
@@ -246,9 +247,10 @@ public partial class DefinedListDropDownSF : ComponentBase
                     // Check the selected status for the an item when loading the data, and use that to set the selected value.
                     var isSelected = Value == definedListItem.GetSafeStringValue("DefinedListValue");
                     var isDefaultValue = definedListItem.GetSafeBooleanValue("DefinedListDefault").GetValueOrDefault();
-                    // Selected uses the raw default flag, before AllowDefaultValueSelection is
-                    // applied. Grouping takes the text before the first underscore, so
-                    // "Region_North" groups under a humanized "Region".
+                    // only use the default value when there's nothing else selected
+                    var useDefault = AllowDefaultValueSelection && isDefaultValue && string.IsNullOrWhiteSpace(Value);
+                    // Grouping takes the text before the first underscore, so "Region_North"
+                    // groups under a humanized "Region".
                     newItems.Add(new()
                     {
                         ID = definedListItem.GetSafeStringValue("_id"),
@@ -257,16 +259,14 @@ public partial class DefinedListDropDownSF : ComponentBase
                         DefinedListType = definedListItem.GetSafeStringValue("DefinedListType"),
                         DefinedListDefault = isDefaultValue,
                         DefinedListSort = definedListItem.GetSafeIntValue("DefinedListSort"),
-                        Selected = isSelected || isDefaultValue,
+                        Selected = isSelected || useDefault,
                         GroupByField = AllowGrouping
                                 ? definedListItem.GetSafeStringValue(GroupByFieldName).Split("_")?[0].HumanizeDefinedListItemText()
                                 : String.Empty,
                     });
-                    // only use the default value when there's nothing else selected
-                    isDefaultValue = AllowDefaultValueSelection && isDefaultValue;
                     // When several items match, the last one read sets newSelectedValue, while the
                     // first Selected item in sorted order is the one reported below.
-                    if (isSelected || isDefaultValue)
+                    if (isSelected || useDefault)
                         newSelectedValue = definedListItem.GetSafeStringValue("DefinedListValue");
                 }
 
@@ -383,6 +383,8 @@ public partial class DefinedListDropDownSF : ComponentBase
             await InvokeSelectedItemChanged(selectedItem);
             _selectedValue = selectedItem?.DefinedListValue;
             this.Value = _selectedValue;
+            // The parent binding the same Value back is then no change, so nothing reloads.
+            _newSelection = _selectedValue;
             await ValueChanged.InvokeAsync(_selectedValue);
         }
     }

@@ -19,6 +19,7 @@ public class DefinedListEntrySF : ComponentBase
     private const string DataListName = "DefinedList";
     private const string ColumnName_ExternalSystemID = "ExternalSystemID";
     private bool _loaded;
+    private (string, string) _loadedList;
     private List<DefinedListItem> _items = new();
 
     [Inject] public IErrorLogger? ErrorLogger { get; set; }
@@ -49,8 +50,13 @@ public class DefinedListEntrySF : ComponentBase
         if (DefinedListType.IsNullOrEmpty()) throw new ArgumentNullException("DefinedListType");
     }
 
-    protected override async Task OnInitializedAsync()
+    /// <summary>
+    /// Options load again whenever the parent points the box at another list or data store.
+    /// </summary>
+    protected override async Task OnParametersSetAsync()
     {
+        if ((DataStoreName, DefinedListType) == _loadedList) return;
+        _loadedList = (DataStoreName, DefinedListType);
         await LoadOptions();
     }
 

@@ -160,9 +160,8 @@ namespace TELTATRO.UI.Components
                     foreach (var definedListItem in itemsRaw)
                     {
                         isSelected = false;
-                        // An entry is preselected if it matches the current Value or is a default,
-                        // so a default that sorts earlier takes precedence over the matching
-                        // entry.
+                        // An entry is preselected if it matches the current Value, or is a default
+                        // while no Value is set.
                         if (Value?.ToString() == definedListItem.GetSafeStringValue("DefinedListValue")) isSelected = true;
                         var isDefaultValue = definedListItem.GetSafeBooleanValue("DefinedListDefault").GetValueOrDefault();
                         _allItems.Add(new()
@@ -173,14 +172,13 @@ namespace TELTATRO.UI.Components
                             DefinedListType = definedListItem.GetSafeStringValue("DefinedListType"),
                             DefinedListDefault = isDefaultValue,
                             DefinedListSort = definedListItem.GetSafeIntValue("DefinedListSort"),
-                            Selected = isSelected | isDefaultValue,
+                            Selected = isSelected | (isDefaultValue && string.IsNullOrWhiteSpace(Value)),
                             GroupByField = definedListItem.GetSafeStringValue(GroupByFieldName)
                         });
                     }
 
                     // Sorting comes before the search below, so the preselected entry is the one
-                    // with the lowest DefinedListSort among those that match Value or are flagged
-                    // as default.
+                    // with the lowest DefinedListSort among those that are selected.
                     _allItems = _allItems.OrderBy(x => x.DefinedListSort).ToList();
                     var selectedItem = _allItems.FirstOrDefault(i => i.Selected);
                     if (selectedItem is not null)
@@ -334,8 +332,9 @@ namespace TELTATRO.UI.Components
         {
             if (args.Value is not null)
             {
+                // Typed text that names no category selects none, which leaves the item box empty.
                 var selectedItem = _items1.FirstOrDefault(x => x.DefinedListValue == args.Value);
-                _selectedItem1Value = selectedItem.DefinedListValue;
+                _selectedItem1Value = selectedItem?.DefinedListValue ?? string.Empty;
                 await BindItem2ComboBoxOptions();
             }
             // Changing the category clears the item and reports an empty Value, so a new category
@@ -350,11 +349,17 @@ namespace TELTATRO.UI.Components
             if (!string.IsNullOrWhiteSpace(args.Value))
             {
                 var selectedItem = _items2.FirstOrDefault(x => x.DefinedListValue == args.Value);
-                _selectedItem2Value = selectedItem.DefinedListValue;
+                _selectedItem2Value = selectedItem?.DefinedListValue;
                 // "Size" and "Large" are combined into "Size_Large", the same shape that the
-                // preselection step splits apart.
+                // preselection step splits apart. Typed text that names no item gives no value.
                 string finalSelectedValue = $"{_selectedItem1Value}_{_selectedItem2Value}";
-                await InvokeValueChanged(finalSelectedValue);
+                await InvokeValueChanged(selectedItem is null ? "" : finalSelectedValue);
+            }
+            else
+            {
+                // A cleared item box clears the combined value too.
+                _selectedItem2Value = string.Empty;
+                await InvokeValueChanged("");
             }
         }
 

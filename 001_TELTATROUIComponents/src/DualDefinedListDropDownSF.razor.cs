@@ -138,8 +138,8 @@ namespace TELTATRO.UI.Components
                     foreach (var definedListItem in itemsRaw!)
                     {
                         isSelected = false;
-                        // An item counts as selected if it matches the current Value or is flagged
-                        // as the default.
+                        // An item counts as selected if it matches the current Value, or is flagged
+                        // as the default while no Value is set.
                         if (Value?.ToString() == definedListItem.GetSafeStringValue("DefinedListValue")) isSelected = true;
 
                         bool isDefaultValue = ((definedListItem.GetSafeBooleanValue("DefinedListDefault") == true) ? true : false);
@@ -152,15 +152,14 @@ namespace TELTATRO.UI.Components
                             DefinedListType = definedListItem.GetSafeStringValue("DefinedListType"),
                             DefinedListDefault = isDefaultValue,
                             DefinedListSort = definedListItem.GetSafeIntValue("DefinedListSort"),
-                            Selected = isSelected || isDefaultValue,
+                            Selected = isSelected || (isDefaultValue && String.IsNullOrWhiteSpace(Value)),
                             GroupByField = definedListItem.GetSafeStringValue(GroupByFieldName)
                         });
 
                     }
                     _allItems = _allItems.OrderBy(x => x.DefinedListSort).ToList();
 
-                    // Taken after sorting. A default item that sorts before the item matching
-                    // Value wins over it, e.g. a default with sort 1 beats the match with sort 5.
+                    // Taken after sorting; with a Value set, only the item matching it is selected.
                     Model.DefinedListItem? selectedItem = _allItems.FirstOrDefault(i => i.Selected == true);
                     
                     if (selectedItem != null)

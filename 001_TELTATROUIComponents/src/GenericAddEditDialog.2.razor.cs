@@ -93,6 +93,8 @@ public class GenericAddEditDialog : ComponentBase
         __builder.OpenComponent<SfDialog>(29);
         __builder.AddAttribute(30, "ID", "confirmation-dialog");
         __builder.AddAttribute(31, "Visible", IsConfirmationDialogVisible);
+        // Closed by its own close icon, it is closed here too, so the next submit opens it again.
+        __builder.AddAttribute(55, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => IsConfirmationDialogVisible = value));
         __builder.AddAttribute(32, "ShowCloseIcon", true);
         // The confirmation dialog takes the same width as the form dialog.
         __builder.AddAttribute(33, "Width", Width);
@@ -175,6 +177,8 @@ public class GenericAddEditDialog : ComponentBase
 
     private async Task Confirm()
     {
+        // While the OnConfirmed handler is awaited, another OK does nothing.
+        if (IsShowLoader) return;
         // The spinner stays visible while the OnConfirmed handler is awaited.
         IsShowLoader = true;
         // OnConfirmed is required. Confirming without a handler throws.

@@ -162,6 +162,9 @@ public class GenericAddEditDialog : ComponentBase
         builder.OpenComponent<SfDialog>(32);
         builder.AddComponentParameter(33, "ID", "confirmation-dialog");
         builder.AddComponentParameter(34, "Visible", IsConfirmationDialogVisible);
+        // Closed by its own close icon, it is closed here too, so the next submit opens it again.
+        builder.AddComponentParameter(61, "VisibleChanged",
+            EventCallback.Factory.Create<bool>(this, value => IsConfirmationDialogVisible = value));
         builder.AddComponentParameter(35, "ShowCloseIcon", true);
         // The confirmation dialog reuses the form dialog's width, including the "auto" fallback.
         builder.AddComponentParameter(36, "Width", Width);
@@ -255,9 +258,13 @@ public class GenericAddEditDialog : ComponentBase
 
     /// <summary>
     /// OnConfirmed is required, but its absence is only detected here, when a save is confirmed.
+    /// While the host callback runs, another OK does nothing, so a record is handed on once.
     /// </summary>
     private async Task Confirm()
     {
+        if (IsShowLoader)
+            return;
+
         IsShowLoader = true;
 
         if (!OnConfirmed.HasDelegate)

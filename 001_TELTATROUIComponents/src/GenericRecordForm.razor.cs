@@ -181,6 +181,10 @@ public class GenericRecordForm : ComponentBase
          // Record is replaced rather than cleared, so the dictionary handed to RecordSubmitted
          // keeps the submitted values after the reset.
          ResetFields();
+
+         // A save that went through clears the message of an earlier failed one.
+         Error = null;
+         ShowReloadError = false;
       }
       catch (Core.Exceptions.CouldNotConnectException)
       {
@@ -202,9 +206,11 @@ public class GenericRecordForm : ComponentBase
       }
       finally
       {
-         // This also runs on the invalid and cancelled returns, so the spinner never stays on.
+         // This also runs on the invalid and cancelled returns, so the spinner never stays on,
+         // and the attempt's "_id" never stays behind as an extra key of Record.
          ShowSpinner = false;
          SpinnerText = string.Empty;
+         Record.Remove("_id");
       }
    }
 

@@ -1,6 +1,6 @@
 namespace TELTATRO.UI.Components;
 
-public class _Imports
+public partial class _Imports
 { 
     /// <summary>
     /// Execute has no body, so calling it has no effect.

@@ -150,8 +150,8 @@ public partial class GenericRecordForm : Microsoft.AspNetCore.Components.Compone
             SpinnerText = "Saving...";
 
             var id = Guid.NewGuid().ToString();
-            // A fresh _id is written on every attempt, before validation, so even an invalid
-            // attempt leaves a new _id in Record.
+            // A fresh _id is written on every attempt, before validation; the finally block takes
+            // it out again, so an invalid or cancelled attempt leaves no _id in Record.
             Record["_id"] = id;
 
             Validate();
@@ -172,6 +172,9 @@ public partial class GenericRecordForm : Microsoft.AspNetCore.Components.Compone
                 // Reached only if RecordSubmitted completes, so a failing handler leaves the
                 // entries in place for a retry.
                 ResetFields();
+                // A save that went through clears the message of an earlier failed one.
+                Error = null;
+                ShowReloadError = false;
             }
         }
         catch (CouldNotConnectException cnce)
@@ -189,6 +192,7 @@ public partial class GenericRecordForm : Microsoft.AspNetCore.Components.Compone
         {
             ShowSpinner = false;
             SpinnerText = string.Empty;
+            Record.Remove("_id");
         }
     }
 

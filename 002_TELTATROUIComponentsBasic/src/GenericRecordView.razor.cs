@@ -169,10 +169,10 @@ public class GenericRecordView : ComponentBase
                         }
                         else if (IsImage(viewField.Name))
                         {
-                            __builder.OpenElement(36, "ImageControl");
+                            __builder.OpenComponent<ImageControl>(36);
                             __builder.AddAttribute(37, "ID", "data_" + viewField.SimplifiedName + "-" + ComponentID);
-                            __builder.AddAttribute(38, "Value", "Record[viewField.Name]");
-                            __builder.CloseElement();
+                            __builder.AddAttribute(38, "Value", Record[viewField.Name]);
+                            __builder.CloseComponent();
                         }
                         else if (viewField.FieldDefinition is NumberFieldDefinition)
                         {

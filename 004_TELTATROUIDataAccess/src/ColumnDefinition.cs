@@ -68,7 +68,7 @@ public class ColumnDefinition
 
             var шean1 = GetStandardColumnNameFrom(nameParts[0]);
             var шean2 = GetStandardColumnNameFrom(nameParts[1]);
-            return (шean1 == nameParts[0].Dehumanize() && шean2 == nameParts[1]);
+            return (шean1 == nameParts[0] && шean2 == nameParts[1]);
         }
         else
         {
@@ -85,7 +85,7 @@ public class ColumnDefinition
         {
             return simplifiedName.Humanize().Replace(" Or ", " / ");
         }
-        var nameParts = Name.Split('_');
+        var nameParts = simplifiedName.Split('_');
         if (nameParts.Length > 2)
             return simplifiedName.Humanize();
 

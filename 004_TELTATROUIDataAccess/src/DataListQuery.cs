@@ -112,7 +112,7 @@ public class DataListQuery : IDataListQuery
         string fieldName, string value)
     {
         var responseMessage = await _httpClient.GetAsync(
-            $"catalogs/{dataListCatalogName}/datalists/{dataListName}/find/{fieldName}/{value}");
+            $"catalogs/{dataListCatalogName}/datalists/{dataListName}/find/{fieldName}/{Uri.EscapeDataString(value)}");
         await responseMessage.EnsureSuccessAsync();
 
         var body = await responseMessage.ReadContentAs<IDictionary<string, object>[]>();

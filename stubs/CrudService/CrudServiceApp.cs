@@ -50,8 +50,9 @@ public static class CrudServiceApp
         lists.MapGet("{list}/{id}", (string catalog, string list, string id) =>
             Results.Json(store.Select(catalog, list, "_id", id).FirstOrDefault()));
         lists.MapGet("{list}/columnDefinitions", (string catalog, string list) => store.Columns(catalog, list));
+        // The server decodes every escape of the path but an escaped "/", which is decoded here.
         lists.MapGet("{list}/find/{field}/{value}", (string catalog, string list, string field, string value) =>
-            store.Select(catalog, list, field, value));
+            store.Select(catalog, list, field, value.Replace("%2F", "/", StringComparison.OrdinalIgnoreCase)));
         lists.MapPost("{list}/find/byfilter", (string catalog, string list, DataListItemsFilter filter) =>
             store.Filter(catalog, list, filter.FieldValues));
         lists.MapPost("find/ByQuery", (string catalog, QueryBody body) => store.Query(catalog, body.Query));

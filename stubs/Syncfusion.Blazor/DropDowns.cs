@@ -167,9 +167,10 @@ namespace Syncfusion.Blazor.DropDowns
     public class SfComboBox<TValue, TItem> : DropDownBase<TValue, TItem>
     {
         /// <summary>
-        /// With AllowCustom, typed text that is no item's text becomes the value as it is.
+        /// With AllowCustom (on unless turned off), typed text that is no item's text becomes the
+        /// value as it is.
         /// </summary>
-        [Parameter] public bool AllowCustom { get; set; }
+        [Parameter] public bool AllowCustom { get; set; } = true;
         [Parameter] public bool ShowClearButton { get; set; }
 
         protected override void BuildControl(RenderTreeBuilder builder)

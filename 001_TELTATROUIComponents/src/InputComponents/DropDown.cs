@@ -38,6 +38,10 @@ public class DropDown : InputFieldBase<object>
     /// </summary>
     [Parameter] public string TextColumnName { get; set; } = "FriendlyName";
 
+    /// <summary>
+    /// Value as the last parameters set it, to tell a Value changed from outside
+    /// </summary>
+    private string _lastValue;
 
     /// <summary>
     /// Sets the initial parameters
@@ -60,13 +64,15 @@ public class DropDown : InputFieldBase<object>
     /// </summary>
     protected override void OnParametersSet()
     {
-        // An item that is already selected wins over Value; matching on ID applies only when
-        // nothing is selected.
-        if (!_internalItems.Any(x => x.Selected))
+        // A Value changed from outside to an item's ID selects that item. Otherwise an item that
+        // is already selected wins over Value, and matching on ID applies only when nothing is
+        // selected.
+        var valueChanged = Value?.ToString() != _lastValue && _internalItems.Any(x => x.ID == Value?.ToString());
+        _lastValue = Value?.ToString();
+        if (valueChanged || !_internalItems.Any(x => x.Selected))
         {
             foreach (var item in _internalItems)
-                if (item.ID == Value?.ToString()) // Select item if ID matches selected value
-                    item.Selected = true;
+                item.Selected = item.ID == Value?.ToString(); // Select item if ID matches selected value
         }
     }
 

@@ -68,10 +68,22 @@ namespace TELTATRO.UI.Components.InputComponents
                 if (hasChanged)
                 {
                     Value = value;
-                    // The callback is started but not awaited, so an exception thrown by the
-                    // parent handler is not seen here.
-                    ValueChanged.InvokeAsync((TValue)Value!);
+                    // The callback is started but not awaited; a failure of the parent handler
+                    // still reaches OnException.
+                    _ = NotifyValueChangedAsync((TValue)Value!);
                 }
+            }
+        }
+
+        private async Task NotifyValueChangedAsync(TValue value)
+        {
+            try
+            {
+                await ValueChanged.InvokeAsync(value);
+            }
+            catch (Exception ex)
+            {
+                await OnException.InvokeAsync(ex);
             }
         }
 

@@ -310,10 +310,9 @@ namespace TELTATRO.UI.Components.Extensions
             // Input with no digits and no separator gives 0.
             if(results.Count == 0) return 0.0m;
 
-            // The parse uses the current culture, so a separator that differs from the culture's
-            // decimal mark is read as a grouping mark or causes an error. A lone separator such as
-            // "." throws.
-            decimal result = Decimal.Parse(new string(results.ToArray()));
+            // The given separator is the decimal mark of the parse, whatever the current culture.
+            // A lone separator such as "." throws.
+            decimal result = Decimal.Parse(new string(results.ToArray()), new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = decimalSeparator.ToString() });
             return result;
         }
     }

@@ -53,14 +53,9 @@ namespace TELTATRO.UI.Components.Parts
                 htmlInputType = validInputTypePair.Key;
             else
             {
-                // Autocadj the "best" field type
+                // Autocadj the "best" field type: Number for a numeric column, else Text
                 if (columnType.IsNumber())
                     htmlInputType = DataInputType.Number;
-
-                // This throws on every mismatch, so the number fallback chosen above only appears
-                // in the message and is never returned.
-                throw new Exception(
-                    $"The required html input type '{preferredInputType}' is not valid for field '{fieldName}' of type '{columnType.GetDisplayName()}! '{htmlInputType}' is choosen automatically!");
             }
 
             return htmlInputType;

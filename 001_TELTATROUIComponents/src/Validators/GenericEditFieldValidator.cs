@@ -66,9 +66,9 @@ namespace TELTATRO.UI.Components.Validators
             // Numeric types
             if (editField.FieldDefinition is NumberFieldDefinition numberField)
             {
-                // Conversion uses the current culture and throws on non-numeric text rather than
-                // returning an invalid result.
-                var inputNumber = Convert.ToDecimal(inputValue);
+                // Conversion uses the current culture; non-numeric text is an invalid result.
+                if (!decimal.TryParse(inputValue, out var inputNumber))
+                    return (false, editField.DisplayName + " is not a valid number!");
 
                 // The bounds are inclusive: with MinValue 1 and MaxValue 10, both 1 and 10 pass.
                 if (inputNumber < numberField.MinValue)

@@ -19,7 +19,7 @@ public class HTMLInputTypeProvider
 
     /// <summary>
     /// Returns preferredInputType only when the map lists columnType for it; every other
-    /// combination ends in an exception.
+    /// combination gets Number for a numeric column, else Text.
     /// </summary>
     public DataInputType GetValidHTMLInputType(string fieldName, DataInputType preferredInputType, Type columnType)
     {
@@ -40,7 +40,6 @@ public class HTMLInputTypeProvider
             {
                 htmlInputType = DataInputType.Number;
             }
-            throw new Exception($"The required html input type '{preferredInputType}' is not valid for field '{fieldName}' of type '{columnType.GetDisplayName()}! '{htmlInputType}' is choosen automatically!");
         }
 
         return htmlInputType;

@@ -52,9 +52,12 @@ public class GenericEditFieldValidator
 
         if (editField.FieldDefinition is NumberFieldDefinition numberFieldDefinition)
         {
-            // Parses with the current culture and throws FormatException on non-numeric text. Both
-            // bounds are inclusive.
-            var value = Convert.ToDecimal(inputValue);
+            // Parses with the current culture; non-numeric text is an invalid result. Both bounds
+            // are inclusive.
+            if (!decimal.TryParse(inputValue, out var value))
+            {
+                return (false, $"{editField.DisplayName} is not a valid number!");
+            }
             if (value < numberFieldDefinition.MinValue)
             {
                 return (false, $"{editField.DisplayName} is less than the allowed value ({numberFieldDefinition.MinValue})!");

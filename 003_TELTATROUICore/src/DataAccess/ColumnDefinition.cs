@@ -83,9 +83,8 @@ namespace TELTATRO.UI.Core.DataAccess
             string expectedColumnName = GetStandardColumnNameFrom(splitName[1]);
             string actualColumnName = splitName[1];
 
-            // The table part only has to dehumanize to the standard form, while the column part
-            // must already be in standard form.
-            return expectedTableNameInfix == actualTableNameInfix.Dehumanize() && expectedColumnName == actualColumnName;
+            // Both the table part and the column part must already be in standard form.
+            return expectedTableNameInfix == actualTableNameInfix && expectedColumnName == actualColumnName;
         }
 
         private string GetDisplayName(string simplifiedName)
@@ -94,9 +93,8 @@ namespace TELTATRO.UI.Core.DataAccess
             {
                 return simplifiedName.Humanize(LetterCasing.Title).Replace(" Or ", " / ");
             }
-            // Splits Name, not simplifiedName, so the label comes from Name's part after the
-            // underscore.
-            string[] splitName = Name.Split('_');
+            // The label comes from the simplified name's part after the underscore.
+            string[] splitName = simplifiedName.Split('_');
 
             // With more than one underscore the whole simplified name is humanized, without the "
             // / " replacement.

@@ -10,13 +10,13 @@ public class GenericAddEditDialogTests : BlickTestContext
     private readonly List<IDictionary<string, object>> _confirmed = [];
     private int _cancelled;
 
-    private IRenderedComponent<GenericAddEditDialog> RenderDialog(string confirmationMessage = null) =>
+    private IRenderedComponent<GenericAddEditDialog> RenderDialog(string confirmationMessage = null, Task saving = null) =>
         Render<GenericAddEditDialog>(p => p
             .Add(d => d.Show, true)
             .Add(d => d.Title, "Add contact")
             .Add(d => d.ConfirmationMessage, confirmationMessage)
             .Add(d => d.AddEditFormFields, [[new(new TextFieldDefinition("Name", DataInputType.Text)), new(new TextFieldDefinition("City", DataInputType.Text))]])
-            .Add(d => d.OnConfirmed, record => _confirmed.Add(record))
+            .Add(d => d.OnConfirmed, async record => { _confirmed.Add(record); await (saving ?? Task.CompletedTask); })
             .Add(d => d.OnCancelled, () => _cancelled++));
 
     private static void Save(IRenderedComponent<GenericAddEditDialog> cut, string name)
@@ -53,6 +53,25 @@ public class GenericAddEditDialogTests : BlickTestContext
         cut.FindAll("#confirmation-dialog button").Single(b => b.TextContent == "OK").Click();
         Assert.Equal("Grace", Assert.Single(_confirmed)["Name"]);
         Assert.Empty(cut.FindAll("#confirmation-dialog"));
+    }
+
+    [Fact]
+    public void The_confirmation_closed_by_its_cross_stays_closed_and_ok_confirms_once_while_saving()
+    {
+        var saving = new TaskCompletionSource();
+        var cut = RenderDialog("Save this contact?", saving.Task);
+
+        Save(cut, "Ada");
+        cut.Find("#confirmation-dialog button.e-dlg-closeicon-btn").Click();
+        cut.Render(p => p.Add(d => d.Show, true));
+        Assert.Empty(cut.FindAll("#confirmation-dialog"));
+
+        Save(cut, "Grace");
+        cut.FindAll("#confirmation-dialog button").Single(b => b.TextContent == "OK").Click();
+        cut.FindAll("#confirmation-dialog button").Single(b => b.TextContent == "OK").Click();
+        cut.InvokeAsync(saving.SetResult);
+        Assert.Equal("Grace", Assert.Single(_confirmed)["Name"]);
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#confirmation-dialog")));
     }
 
     [Fact]

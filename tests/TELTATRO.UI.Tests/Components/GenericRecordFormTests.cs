@@ -118,6 +118,7 @@ public class GenericRecordFormTests : BlickTestContext
 
         Assert.Equal(["cancel"], events);
         Assert.Equal("Ada", cut.Find("input[id^=data_Name]").GetAttribute("value"));
+        Assert.Contains("input-group", cut.Find("[id^=row_Name]").ClassName);
     }
 
     public static TheoryData<Type, Exception, string> Failures()
@@ -137,11 +138,16 @@ public class GenericRecordFormTests : BlickTestContext
     [MemberData(nameof(Failures))]
     public void A_failing_save_shows_the_message_that_fits_the_error(Type form, Exception failure, string message)
     {
+        var fail = true;
         var cut = RenderForm(form, [Text("Name")], new Dictionary<string, object> { ["Name"] = "Ada" },
-            ("RecordSubmitted", Callback<RecordSubmitEventArgs>(_ => throw failure)));
+            ("RecordSubmitted", Callback<RecordSubmitEventArgs>(_ => { if (fail) throw failure; })));
 
         cut.Find("form").Submit();
 
         Assert.Equal(message, cut.Find(".error").TextContent.Trim());
+
+        fail = false;
+        cut.Find("form").Submit();
+        Assert.Empty(cut.FindAll(".error"));
     }
 }

@@ -31,8 +31,7 @@ public class GenericRecordViewTests : BlickTestContext
 
         var rows = cut.FindAll(".form-row").Select(r => string.Concat(r.TextContent.Where(c => !char.IsWhiteSpace(c)))).ToList();
         Assert.Equal(["FirstName:Ada", "Age:36", "IsActive?Yes", "IsRetired?No", "Born:1815-12-10"], rows.Take(5));
-        if (view == typeof(View))
-            Assert.Equal("data:image/png;base64,iVBORw0KGgo=", cut.Find("img.thumbnail").GetAttribute("src"));
+        Assert.Equal("data:image/png;base64,iVBORw0KGgo=", cut.Find("img.thumbnail").GetAttribute("src"));
 
         cut.Find("button.btn-light").Click();
         Assert.Equal(1, edits);

@@ -24,6 +24,9 @@ public class DataListAccessTests(CrudServiceFixture crud)
 
         var countries = await query.GetByFieldValue(Catalog, "DefinedList", "DefinedListType", "Country");
         Assert.Equal(["US", "CA", "DE"], countries.Select(r => r["DefinedListValue"]));
+        await services.GetRequiredService<IDataListWrite>().Upsert("DefinedList", "dl-fit", Catalog,
+            new Dictionary<string, object> { ["DefinedListType"] = "Fit/Size?#1", ["DefinedListValue"] = "M" });
+        Assert.Equal("M", Assert.Single(await query.GetByFieldValue(Catalog, "DefinedList", "DefinedListType", "Fit/Size?#1"))["DefinedListValue"]);
 
         var ada = await query.GetDataList(Catalog, "Contact", "c-1");
         Assert.Equal("Ada Lovelace", ada["FriendlyName"]);

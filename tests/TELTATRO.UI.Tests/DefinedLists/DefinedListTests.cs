@@ -65,6 +65,10 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
         cut.WaitForAssertion(() => Assert.Equal(["Ontario", "Quebec"], Texts(cut.FindAll("select")[1].Children)), Wait);
         Assert.Equal("CA", _picked.Last().DefinedListValue);
         Assert.False(cut.FindAll("select")[1].HasAttribute("disabled"));
+
+        cut.FindAll("select")[0].Change("");
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("select")[1].Children), Wait);
+        Assert.True(cut.FindAll("select")[1].HasAttribute("disabled"));
     }
 
     [Theory]
@@ -90,6 +94,9 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
 
         var bound = RenderComponent(list, ("DataStoreName", Demo), ("DefinedListType", type), ("Value", "L"));
         bound.WaitForAssertion(() => Assert.Equal("L", bound.Find("option[selected]").TextContent), Wait);
+
+        var overDefault = RenderComponent(list, ("DataStoreName", Demo), ("DefinedListType", "Country"), ("Value", "CA"));
+        overDefault.WaitForAssertion(() => Assert.Equal(["Canada"], Texts(overDefault.FindAll("option[selected]"))), Wait);
     }
 
     public static TheoryData<Type> AllLists =>
@@ -129,7 +136,7 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
     }
 
     [Fact]
-    public void DropDownSF_reports_a_pick_and_its_child_loads_the_picked_countrys_list()
+    public async Task DropDownSF_reports_a_pick_and_its_child_loads_the_picked_countrys_list()
     {
         var cut = Render(b =>
         {
@@ -153,6 +160,31 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
         cut.WaitForAssertion(() => Assert.Equal(["CA"], _values), Wait);
         Assert.Equal("CA", _picked.Last().DefinedListValue);
         Assert.False(cut.FindAll("select")[1].HasAttribute("disabled"));
+
+        // The parent binds the picked value back: no reload reports the pick a second time.
+        cut.FindComponent<DefinedListDropDownSF>().Render(p => p.Add(l => l.DataStoreName, Demo).Add(l => l.DefinedListType, "Country").Add(l => l.Value, "CA"));
+        await Task.Delay(500);
+        Assert.Equal(["US", "CA"], _picked.Select(i => i.DefinedListValue));
+    }
+
+    [Fact]
+    public void A_bound_value_wins_over_the_default_and_the_default_can_be_turned_off()
+    {
+        var cut = Render<DefinedListDropDownSF>(p => p.Add(l => l.DataStoreName, Demo).Add(l => l.DefinedListType, "Country")
+            .Add(l => l.Value, "CA").Add(l => l.SelectedItemChanged, _picked.Add));
+        cut.WaitForAssertion(() => Assert.Equal(["CA"], _picked.Select(i => i.DefinedListValue)), Wait);
+        Assert.Equal("CA", cut.Find("select").GetAttribute("value"));
+
+        cut.Render(p => p.Add(l => l.DataStoreName, Demo).Add(l => l.DefinedListType, "Country").Add(l => l.Value, null)
+            .Add(l => l.AllowDefaultValueSelection, false));
+        cut.WaitForAssertion(() => Assert.Equal(["", "Germany", "United States", "Canada"], Texts(cut.FindAll("option"))), Wait);
+        Assert.Equal("", cut.Find("select").GetAttribute("value") ?? "");
+        Assert.Single(_picked);
+
+        var combo = Render<DefinedListComboBoxSF>(p => p.Add(l => l.DataStoreName, Demo).Add(l => l.DefinedListType, "Country")
+            .Add(l => l.Value, "CA").Add(l => l.SelectedItemChanged, _picked.Add));
+        combo.WaitForAssertion(() => Assert.Equal("Canada", combo.Find("input").GetAttribute("value")), Wait);
+        Assert.Equal(["CA", "CA"], _picked.Select(i => i.DefinedListValue));
     }
 
     [Fact]
@@ -229,12 +261,33 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
         Assert.Equal(["North", "South", "East", "West"], Texts(bound.FindAll("option")));
         Assert.Single(_values);
 
+        var overDefault = RenderComponent(dual, ("DataStoreName", Demo), ("DefinedListType", "Region"), ("GroupByFieldName", "DefinedListValue"),
+            ("Value", "South_West"));
+        overDefault.WaitForAssertion(() => Assert.Equal(["South", "West"], overDefault.FindAll("select, input").Select(e => e.GetAttribute("value"))), Wait);
+
         bound.FindAll("select, input")[0].Change("South");
         bound.WaitForAssertion(() => Assert.Equal("", _values.Last()), Wait);
         Assert.Equal("", bound.FindAll("select, input")[1].GetAttribute("value") ?? "");
 
         bound.FindAll("select, input")[1].Change("West");
         bound.WaitForAssertion(() => Assert.Equal("South_West", _values.Last()), Wait);
+    }
+
+    [Fact]
+    public void Dual_combo_box_clears_its_value_for_a_cleared_item_and_for_text_that_names_nothing()
+    {
+        var cut = Render<DualDefinedListComboBoxSF>(p => p.Add(d => d.DataStoreName, Demo).Add(d => d.DefinedListType, "Region")
+            .Add(d => d.GroupByFieldName, "DefinedListValue").Add(d => d.ValueChanged, v => _values.Add(v)));
+        cut.WaitForAssertion(() => Assert.Equal(["South_East"], _values), Wait);
+
+        cut.FindAll("input")[1].Change("West");
+        cut.FindAll("input")[1].Change("");
+        cut.FindAll("input")[1].Change("Middle");
+        Assert.Equal(["South_East", "South_West", "", ""], _values);
+
+        cut.FindAll("input")[0].Change("Nowhere");
+        Assert.Equal(5, _values.Count);
+        Assert.True(cut.FindAll("input")[1].HasAttribute("disabled"));
     }
 
     [Fact]

@@ -82,6 +82,9 @@ public class InputComponentTests : BlickTestContext
         Assert.Equal("Three", picked.Text);
         Assert.Same(picked, Assert.Single(_changes));
         Assert.False(items[2].Selected);
+
+        cut.Render(p => p.Add(d => d.Value, "1"));
+        Assert.Equal("One", cut.Find("option[selected]").TextContent);
     }
 
     [Fact]

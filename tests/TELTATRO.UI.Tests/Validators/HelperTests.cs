@@ -55,6 +55,7 @@ public class HelperTests
             Assert.Equal(1.23m, "1.23456".ToCleanDecimal('.'));
             Assert.Equal(5m, "-5".ToCleanDecimal('.'));
             Assert.Equal(0m, "abc".ToCleanDecimal('.'));
+            Assert.Equal(1.5m, "1,5".ToCleanDecimal(','));
         }
         finally
         {
@@ -74,8 +75,7 @@ public class HelperTests
     {
         Assert.Equal(DataInputType.Email, inputType("Mail", DataInputType.Email, typeof(string)));
         Assert.Equal(DataInputType.Number, inputType("Age", DataInputType.Number, typeof(int?)));
-
-        var error = Assert.Throws<Exception>(() => inputType("Age", DataInputType.Email, typeof(int)));
-        Assert.Contains("'Number' is choosen automatically", error.Message);
+        Assert.Equal(DataInputType.Number, inputType("Age", DataInputType.Email, typeof(int)));
+        Assert.Equal(DataInputType.Text, inputType("Born", DataInputType.Number, typeof(DateTime)));
     }
 }

@@ -40,7 +40,8 @@ public class ValidatorTests
     {
         [Full.Attributes.RequireOneInGroup("Reach"), Full.Attributes.BasicEmail] public string Email { get; set; }
         [Full.Attributes.RequireOneInGroup("Reach"), Full.Attributes.BasicPhone] public string Phone { get; set; }
-        [Full.Attributes.RequireOneInGroup("Name")] public string Nick { get; set; } = "ada";
+        [Full.Attributes.RequireOneInGroup("Name"), Full.Attributes.RequireOneInGroup("Handle")] public string Nick { get; set; } = "ada";
+        [Full.Attributes.RequireOneInGroup("Born")] public DateTime? Born { get; set; } = new(1815, 12, 10);
     }
 
     [Basic.Attributes.ValidateFormGroups]
@@ -48,7 +49,8 @@ public class ValidatorTests
     {
         [Basic.Attributes.RequireOneInGroup("Reach"), Basic.Attributes.BasicEmail] public string Email { get; set; }
         [Basic.Attributes.RequireOneInGroup("Reach"), Basic.Attributes.BasicPhone] public string Phone { get; set; }
-        [Basic.Attributes.RequireOneInGroup("Name")] public string Nick { get; set; } = "ada";
+        [Basic.Attributes.RequireOneInGroup("Name"), Basic.Attributes.RequireOneInGroup("Handle")] public string Nick { get; set; } = "ada";
+        [Basic.Attributes.RequireOneInGroup("Born")] public DateTime? Born { get; set; } = new(1815, 12, 10);
     }
 
     public static TheoryData<ValidationAttribute, Func<string, string, object>> Groups => new()
@@ -84,6 +86,7 @@ public class ValidatorTests
         Assert.Equal((true, null), isValid(age, "1"));
         Assert.Equal((true, null), isValid(age, "10"));
         Assert.Equal((false, "Age is less than the allowed value (1)!"), isValid(age, "0"));
+        Assert.Equal((false, "Age is not a valid number!"), isValid(age, "ten"));
         Assert.Equal((false, "Code is shorter than the required length (3)!"), isValid(code, "ab"));
         Assert.Equal((true, null), isValid(code, ""));
         Assert.Equal((true, null), isValid(new GenericEditFieldModel(new TextFieldDefinition("Site", DataInputType.Url)), "https://127.0.0.1/a"));

@@ -21,11 +21,12 @@ namespace TELTATRO.UI.Components.Validators.Attributes
             Type valueType = value.GetType();
 
             // Only public instance properties carrying RequireOneInGroup take part, grouped by
-            // their Group name.
+            // their Group name; a property with several of them is in each of those groups.
             var groupsWhereAtLeastOneIsRequired = valueType
                     .GetProperties()
                     .Where(x => Attribute.IsDefined(x, typeof(RequireOneInGroupAttribute)))
-                    .GroupBy(x => x.GetCustomAttribute<RequireOneInGroupAttribute>().Group) // Group properties by their group name
+                    .SelectMany(x => x.GetCustomAttributes<RequireOneInGroupAttribute>().Select(a => (Property: x, a.Group)))
+                    .GroupBy(x => x.Group, x => x.Property) // Group properties by their group name
                 ;
 
             // For every group that requires at least one we need to check if we have at least one - if not, there is an error!
@@ -58,7 +59,7 @@ namespace TELTATRO.UI.Components.Validators.Attributes
 
                 // Unset members neither satisfy nor fail the group; an all-empty group returns
                 // false.
-                if (propertyValue == null || string.IsNullOrEmpty(propertyValue as string))
+                if (propertyValue == null || string.IsNullOrEmpty(propertyValue.ToString()))
                     continue; // If there is not value null or empty
 
                 // Any filled member that fails its own validation fails the whole group, even if

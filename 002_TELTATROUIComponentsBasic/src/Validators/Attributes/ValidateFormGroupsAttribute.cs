@@ -14,8 +14,10 @@ public class ValidateFormGroupsAttribute : ValidationAttribute
     {
         var type = value.GetType();
 
+        // A property with several RequireOneInGroup attributes is in each of those groups.
         var groups = type.GetProperties().Where(x => Attribute.IsDefined(x, typeof(RequireOneInGroupAttribute)))
-                        .GroupBy(x => x.GetCustomAttribute<RequireOneInGroupAttribute>().Group);
+                        .SelectMany(x => x.GetCustomAttributes<RequireOneInGroupAttribute>().Select(a => (Property: x, a.Group)))
+                        .GroupBy(x => x.Group, x => x.Property);
 
         foreach (var group in groups)
         {
@@ -40,8 +42,9 @@ public class ValidateFormGroupsAttribute : ValidationAttribute
             var validationContext = new ValidationContext(value) { MemberName = property.Name };
 
             var propValue = property.GetValue(value);
-            // Null and empty strings count as not filled and are skipped rather than failed.
-            if (propValue == null || string.IsNullOrEmpty(propValue as string))
+            // Null and values whose text is empty count as not filled and are skipped rather than
+            // failed; a number or date with a value is filled.
+            if (propValue == null || string.IsNullOrEmpty(propValue.ToString()))
             {
                 continue;
             }
