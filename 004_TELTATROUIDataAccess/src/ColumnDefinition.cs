@@ -45,11 +45,7 @@ public class ColumnDefinition
     /// </summary>
     public static string GetStandardColumnNameFrom(string sourceColumnName)
     {
-        var suffix = "";
-        var name = sourceColumnName.Replace("#", "Number");
-
-        var normalized = name.Dehumanize() + suffix;
-        return normalized;
+        return sourceColumnName.Replace("#", "Number").Dehumanize();
     }
 
     /// <summary>
@@ -66,14 +62,14 @@ public class ColumnDefinition
             if (nameParts.Length > 2)
                 return false;
 
-            var шean1 = GetStandardColumnNameFrom(nameParts[0]);
-            var шean2 = GetStandardColumnNameFrom(nameParts[1]);
-            return (шean1 == nameParts[0] && шean2 == nameParts[1]);
+            var standardFirstPart = GetStandardColumnNameFrom(nameParts[0]);
+            var standardSecondPart = GetStandardColumnNameFrom(nameParts[1]);
+            return (standardFirstPart == nameParts[0] && standardSecondPart == nameParts[1]);
         }
         else
         {
-            var шean = GetStandardColumnNameFrom(SimplifiedName);
-            return (шean == SimplifiedName);
+            var standardName = GetStandardColumnNameFrom(SimplifiedName);
+            return (standardName == SimplifiedName);
         }
     }
 

@@ -65,10 +65,8 @@ public class DataListQuery : IDataListQuery
 
     public async Task<IDictionary<string, object>[]> GetDataListByQuery(string dataListCatalogName, string query)
     {
-        var searchQuery = _httpClient.PostAsJson($"catalogs/{dataListCatalogName}/datalists/find/ByQuery",
+        var response = await _httpClient.PostAsJson($"catalogs/{dataListCatalogName}/datalists/find/ByQuery",
             new { query = query });
-
-        var response = await searchQuery;
 
         await response.EnsureSuccessAsync();
 
@@ -83,11 +81,9 @@ public class DataListQuery : IDataListQuery
     /// </summary>
     public async Task<TScalar> GetScalarAsync<TScalar>(string dataListCatalogName, string query)
     {
-        const string url = $"scalar/";
+        const string url = "scalar/";
 
-        var searchQuery = _httpClient.PostAsJson(url + dataListCatalogName, new { query });
-
-        var response = await searchQuery;
+        var response = await _httpClient.PostAsJson(url + dataListCatalogName, new { query });
         await response.EnsureSuccessStatusCodeOrThrowServiceException2();
         var result = await response.ReadContentAs<IDictionary<string, TScalar>>();
 
