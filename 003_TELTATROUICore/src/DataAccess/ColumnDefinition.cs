@@ -53,12 +53,7 @@ namespace TELTATRO.UI.Core.DataAccess
         /// </summary>
         public static string GetStandardColumnNameFrom(string sourceColumnName)
         {
-            string standardColumnName = "";
-
-            string modified = sourceColumnName.Replace("#", "Number").Dehumanize();
-            standardColumnName = $"{modified}";
-
-            return standardColumnName;
+            return sourceColumnName.Replace("#", "Number").Dehumanize();
         }
 
         public virtual bool IsValid()
