@@ -16,45 +16,45 @@ using System.ComponentModel.DataAnnotations;
 
 namespace TELTATRO.UI.Components.Basic;
 
-public partial class GenericRecordForm : Microsoft.AspNetCore.Components.ComponentBase
+public partial class GenericRecordForm : ComponentBase
 {
     /// <summary>
     /// The ID used to track the component.
     /// </summary>
     public string ComponentID;
-    [Microsoft.AspNetCore.Components.Parameter]
-    public IDictionary<string, object> Record { get; set; } = new System.Collections.Generic.Dictionary<string, object>();
+    [Parameter]
+    public IDictionary<string, object> Record { get; set; } = new Dictionary<string, object>();
 
     protected bool ShowSpinner = true;
     protected string SpinnerText = "";
     protected bool IsFormValid = true;
     protected bool AreParametersSet = false;
 
-    [Microsoft.AspNetCore.Components.Inject]
-    public Microsoft.AspNetCore.Components.NavigationManager NavigationManager { get; set; }
+    [Inject]
+    public NavigationManager NavigationManager { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public GenericEditFieldModel[][] Fields { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public IDictionary<string, object> DefaultValues { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public EventCallback<RecordBeforeSubmitEventArgs> RecordBeforeSubmit { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public EventCallback<RecordSubmitEventArgs> RecordSubmitted { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public EventCallback<MouseEventArgs> PreviousCancelClicked { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public EventCallback<Exception> OnException { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public string SubmitButtonText { get; set; }
 
-    [Microsoft.AspNetCore.Components.Parameter]
+    [Parameter]
     public string PreviousCancelButtonText { get; set; }
 
     protected string Error { get; set; }
@@ -177,7 +177,7 @@ public partial class GenericRecordForm : Microsoft.AspNetCore.Components.Compone
                 ShowReloadError = false;
             }
         }
-        catch (CouldNotConnectException cnce)
+        catch (CouldNotConnectException)
         {
             // The connection error becomes a friendly message here, so the reload prompt in
             // HandleExceptionAsync is reached only through child OnException callbacks.

@@ -35,7 +35,7 @@ public class GenericEditFieldValidator
         // later checks.
         if (editField.FieldDefinition.InputType == DataInputType.Email)
         {
-            var validationResult = new BasicEmailValidator().IsValid(inputValue as string);
+            var validationResult = new BasicEmailValidator().IsValid(inputValue);
             if (!validationResult.IsValid)
             {
                 return validationResult;
@@ -87,7 +87,7 @@ public class GenericEditFieldValidator
             if (!string.IsNullOrEmpty(textFieldDefinition.RegexPattern))
             {
                 // RegexValidationMessage is returned as it is, without the display name.
-                if (!Regex.IsMatch(inputValue as string, textFieldDefinition.RegexPattern))
+                if (!Regex.IsMatch(inputValue, textFieldDefinition.RegexPattern))
                 {
                     return (false, textFieldDefinition.RegexValidationMessage);
                 }
