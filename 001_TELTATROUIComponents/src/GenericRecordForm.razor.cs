@@ -90,16 +90,17 @@ public class GenericRecordForm : ComponentBase
          Record ??= new Dictionary<string, object>();
          _genericEditFieldValidator = new GenericEditFieldValidator();
 
-         foreach (var s in Fields.SelectMany(x => x))
+         foreach (var field in Fields.SelectMany(x => x))
          {
             // Every field key must exist in Record because rendering reads Record[editField.Name]
             // and would throw KeyNotFoundException. Values the host already supplied are kept. The
             // ContainsKey check also stops Add from throwing when a name repeats across columns.
-            if (!Record.ContainsKey(s.Name))
+            if (!Record.ContainsKey(field.Name))
             {
-               // When no default exists, TryGetValue leaves v null, so the field starts empty.
-               DefaultValues.TryGetValue(s.Name, out object v);
-               Record.Add(s.Name, v);
+               // When no default exists, TryGetValue leaves defaultValue null, so the field starts
+               // empty.
+               DefaultValues.TryGetValue(field.Name, out object defaultValue);
+               Record.Add(field.Name, defaultValue);
             }
          }
 
@@ -218,28 +219,28 @@ public class GenericRecordForm : ComponentBase
    private void ResetFields()
    {
       // Resets default values of fields that cannot be kept after a submit.
-      Dictionary<string, object> r = new();
+      Dictionary<string, object> newRecord = new();
       // Fields marked KeepsValueOnReset keep their current value. The others return to their
       // default, or to null when none is given. Keys that are not fields, such as "_id", are
       // dropped.
-      foreach (var i in Fields.SelectMany(x => x))
+      foreach (var field in Fields.SelectMany(x => x))
       {
          // Gets default value of field.
-         if (i.KeepsValueOnReset == false)
+         if (field.KeepsValueOnReset == false)
          {
             // The host may have set DefaultValues to null after initialization.
             DefaultValues ??= new Dictionary<string, object>();
-            DefaultValues.TryGetValue(i.Name, out object s);
-            r[i.Name] = s;
+            DefaultValues.TryGetValue(field.Name, out object defaultValue);
+            newRecord[field.Name] = defaultValue;
          }
          // Keeps the same value of the field.
          else
          {
-            r[i.Name] = Record[i.Name];
+            newRecord[field.Name] = Record[field.Name];
          }
       }
 
-      Record = r;
+      Record = newRecord;
    }
 
    // Updates the field model and runs the validation actions.
@@ -263,18 +264,18 @@ public class GenericRecordForm : ComponentBase
 
       // Creates errors.
       Dictionary<string, List<string>> errors = new();
-      foreach (var i in Fields.SelectMany(x => x))
+      foreach (var field in Fields.SelectMany(x => x))
       {
          // Gets the validation response.
          (bool valid, string message) =
-            _genericEditFieldValidator.IsValid(i, Record.GetSafeStringValue(i.Name));
+            _genericEditFieldValidator.IsValid(field, Record.GetSafeStringValue(field.Name));
 
          // Adds the error of the field.
          if (valid == false)
          {
             // Field names must be unique across all columns. A second invalid field with the same
             // name makes Add throw.
-            errors.Add(i.Name, new List<string>() { message });
+            errors.Add(field.Name, new List<string>() { message });
          }
       }
 
@@ -337,11 +338,11 @@ public class GenericRecordForm : ComponentBase
       __builder.OpenElement(0, "div");
       __builder.AddAttribute(1, "class", "container-fluid b3-form-container p-2");
       __builder.AddAttribute(2, "data-test-id", "add-one");
-      __builder.OpenComponent<TELTATRO.UI.Components.InputComponents.Spinner>(3);
-      __builder.AddComponentParameter(4, "Show", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(this.ShowSpinner));
-      __builder.AddComponentParameter(5, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(this.SpinnerText));
+      __builder.OpenComponent<Spinner>(3);
+      __builder.AddComponentParameter(4, "Show", ShowSpinner);
+      __builder.AddComponentParameter(5, "Text", SpinnerText);
       __builder.CloseComponent();
-      if (this.ShowReloadError)
+      if (ShowReloadError)
       {
         __builder.OpenElement(6, "div");
         __builder.AddAttribute(7, "class", "px-0 m-2 row error text-danger");
@@ -349,13 +350,13 @@ public class GenericRecordForm : ComponentBase
         __builder.OpenElement(9, "a");
         __builder.AddAttribute(10, "class", "px-1");
         __builder.AddAttribute(11, "href", "#");
-        __builder.AddAttribute<MouseEventArgs>(12, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, new Action(this.HandleRefresh)));
+        __builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleRefresh));
         __builder.AddContent(13, "refresh");
         __builder.CloseElement();
         __builder.AddContent(14, " to try again");
         __builder.CloseElement();
       }
-      if (!string.IsNullOrEmpty(this.Error))
+      if (!string.IsNullOrEmpty(Error))
       {
         __builder.OpenElement(15, "div");
         __builder.AddAttribute(16, "class", "px-0 m-2 row error text-danger");
@@ -363,47 +364,46 @@ public class GenericRecordForm : ComponentBase
         __builder.CloseElement();
       }
       // The form waits until EditContext exists and Record has at least one key.
-      if (this.Record != null && this.Record.Any() && this.editContext != null)
+      if (Record != null && Record.Any() && editContext != null)
       {
         __builder.OpenComponent<EditForm>(18);
-        __builder.AddComponentParameter(19, "EditContext", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.Forms.EditContext>(this.editContext));
+        __builder.AddComponentParameter(19, "EditContext", editContext);
         // OnSubmit is used, not OnValidSubmit, so EditForm does no gating of its own.
         // HandleValidSubmit runs on every submit and calls Validate itself.
-        __builder.AddComponentParameter(20, "OnSubmit", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<EditContext>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<EditContext>(this, new Func<EditContext, Task>(this.HandleValidSubmit))));
-        __builder.AddComponentParameter(21, "novalidate", (object) true);
+        __builder.AddComponentParameter(20, "OnSubmit", EventCallback.Factory.Create<EditContext>(this, HandleValidSubmit));
+        __builder.AddComponentParameter(21, "novalidate", true);
         __builder.AddAttribute(22, "ChildContent", (RenderFragment<EditContext>) (context => (__builder2) =>
     {
-      ForeignKeyFieldDefinition by = default;
-      __builder2.OpenComponent<TELTATRO.UI.Components.Validators.CustomValidator>(23);
+      __builder2.OpenComponent<CustomValidator>(23);
       __builder2.AddComponentReferenceCapture(24, __value => {
-        this.CustomValidator = (global::TELTATRO.UI.Components.Validators.CustomValidator) __value;
+        CustomValidator = (CustomValidator)__value;
       }
 );
       __builder2.CloseComponent();
       __builder2.AddMarkupContent(25, "\r\n            ");
       __builder2.OpenElement(26, "div");
-      __builder2.AddAttribute(27, "class", "px-0 " + (this.IsOneRecord ? "d-flex" : ""));
+      __builder2.AddAttribute(27, "class", "px-0 " + (IsOneRecord ? "d-flex" : ""));
       __builder2.OpenElement(28, "div");
-      __builder2.AddAttribute(29, "class", "px-0 " + (this.IsOneRecord ? "flex-column flex-fill" : ""));
+      __builder2.AddAttribute(29, "class", "px-0 " + (IsOneRecord ? "flex-column flex-fill" : ""));
       __builder2.OpenElement(30, "div");
       __builder2.AddAttribute(31, "class", "row");
       // When Fields is null, the lifted comparison is false and no columns are drawn.
-      for (int index = 0; index < this.Fields?.Length; ++index)
+      for (int index = 0; index < Fields?.Length; ++index)
       {
         __builder2.OpenElement(32, "div");
         __builder2.AddAttribute(33, "class", "col-md");
         __builder2.AddAttribute(34, "style", "min-width: 300px");
-        __builder2.AddAttribute(35, "id", "form-column_" + (object) index);
-        if (this.Fields[index] != null)
+        __builder2.AddAttribute(35, "id", "form-column_" + index);
+        if (Fields[index] != null)
         {
-          for (int i = 0; i < this.Fields[index].Length; ++i)
+          for (int i = 0; i < Fields[index].Length; ++i)
           {
-            GenericEditFieldModel editField = this.Fields[index][i];
-            string str = "";
+            GenericEditFieldModel editField = Fields[index][i];
+            string displayDelimiter = "";
             // Read-only fields get ": " after their label because their value is shown as plain
             // text.
             if (editField.FieldDefinition is ReadOnlyTextFieldDefinition)
-              str = ": ";
+              displayDelimiter = ": ";
             if (editField.FieldDefinition is HiddenTextFieldDefinition)
             {
               // Hidden fields are not drawn.
@@ -414,117 +414,116 @@ public class GenericRecordForm : ComponentBase
               // itself.
               if (editField.Type.IsBoolean())
               {
-                __builder2.OpenComponent<TELTATRO.UI.Components.InputComponents.BoolField>(36);
-                __builder2.AddComponentParameter(37, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Record[editField.Name]));
-                __builder2.AddComponentParameter(38, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(editField.DisplayName));
+                __builder2.OpenComponent<BoolField>(36);
+                __builder2.AddComponentParameter(37, "Value", Record[editField.Name]);
+                __builder2.AddComponentParameter(38, "Text", editField.DisplayName);
                 // editField is declared inside the loop body, so each ValueChanged lambda captures
                 // its own field. Capturing index or i instead would bind every callback to the
                 // loop's final value.
-                __builder2.AddComponentParameter(39, "ValueChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<bool?>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool?>(this, (Func<bool?, Task>) (newValue => this.UpdateModel(editField.Name, (object) newValue)))));
+                __builder2.AddComponentParameter(39, "ValueChanged", EventCallback.Factory.Create<bool?>(this, newValue => UpdateModel(editField.Name, newValue)));
                 __builder2.CloseComponent();
               }
               else
               {
                 __builder2.OpenElement(40, "div");
-                __builder2.AddAttribute(41, "class", "form-row " + (this.IsOneRecord ? "input-group" : "form-group"));
-                __builder2.AddAttribute(42, "id", "row_" + editField.SimplifiedName + "-" + this.ComponentID);
+                __builder2.AddAttribute(41, "class", "form-row " + (IsOneRecord ? "input-group" : "form-group"));
+                __builder2.AddAttribute(42, "id", "row_" + editField.SimplifiedName + "-" + ComponentID);
                 __builder2.OpenElement(43, "label");
-                __builder2.AddAttribute(44, "class", "e-control " + (this.IsOneRecord ? "mt-2 mr-2" : ""));
-                __builder2.AddAttribute(45, "for", "data_" + editField.SimplifiedName + "-" + this.ComponentID);
-                __builder2.AddContent(46, editField.DisplayName + str);
+                __builder2.AddAttribute(44, "class", "e-control " + (IsOneRecord ? "mt-2 mr-2" : ""));
+                __builder2.AddAttribute(45, "for", "data_" + editField.SimplifiedName + "-" + ComponentID);
+                __builder2.AddContent(46, editField.DisplayName + displayDelimiter);
                 __builder2.CloseElement();
                 // A field matching several cases is drawn by the first: date, then foreign key,
                 // then image name, then number, then text.
                 if (editField.Type.IsDateTime() || editField.Type.IsLocalDate())
                 {
-                  __builder2.OpenComponent<TELTATRO.UI.Components.InputComponents.DateField>(47);
-                  __builder2.AddComponentParameter(48, "ID", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>("data_" + editField.SimplifiedName + "-" + this.ComponentID));
-                  __builder2.AddComponentParameter(49, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Record[editField.Name]));
-                  __builder2.AddComponentParameter(50, "IsRequired", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(editField.IsRequired));
-                  __builder2.AddComponentParameter(51, "ValidationCssClasses", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(this.GetValidationCssClass(editField.Name)));
-                  __builder2.AddComponentParameter(52, "ValueChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<DateTime?>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DateTime?>(this, (Func<DateTime?, Task>) (newValue => this.UpdateModel(editField.Name, (object) newValue)))));
-                  __builder2.AddComponentParameter(53, "OnException", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<Exception>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Exception>(this, new Func<Exception, Task>(( Exception ex) => this.HandleExceptionAsync(ex, "Sorry, we couldn't submit the record because an error occurred!")))));
+                  __builder2.OpenComponent<DateField>(47);
+                  __builder2.AddComponentParameter(48, "ID", "data_" + editField.SimplifiedName + "-" + ComponentID);
+                  __builder2.AddComponentParameter(49, "Value", Record[editField.Name]);
+                  __builder2.AddComponentParameter(50, "IsRequired", editField.IsRequired);
+                  __builder2.AddComponentParameter(51, "ValidationCssClasses", GetValidationCssClass(editField.Name));
+                  __builder2.AddComponentParameter(52, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, newValue => UpdateModel(editField.Name, newValue)));
+                  __builder2.AddComponentParameter(53, "OnException", EventCallback.Factory.Create<Exception>(this, ex => HandleExceptionAsync(ex, "Sorry, we couldn't submit the record because an error occurred!")));
                   __builder2.CloseComponent();
                   __builder2.AddMarkupContent(54, "\r\n                                                ");
                   __builder2.OpenComponent<FieldValidationMessage>(55);
-                  __builder2.AddComponentParameter(56, "For", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(editField.Name));
+                  __builder2.AddComponentParameter(56, "For", editField.Name);
                   __builder2.CloseComponent();
                 }
-                else if (editField.IsForeignKey && editField.FieldDefinition is ForeignKeyFieldDefinition)
+                else if (editField.IsForeignKey && editField.FieldDefinition is ForeignKeyFieldDefinition foreignKeyDefinition)
                 {
-                  by = (ForeignKeyFieldDefinition) editField.FieldDefinition;
                   __builder2.OpenComponent<DropDown>(57);
-                  __builder2.AddComponentParameter(58, "ID", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>("data_" + editField.SimplifiedName + "-" + this.ComponentID));
-                  __builder2.AddComponentParameter(59, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Record[editField.Name]));
-                  __builder2.AddComponentParameter(60, "Items", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<IList<SelectListItem>>(by.Items));
-                  __builder2.AddComponentParameter(61, "IsRequired", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(editField.IsRequired));
-                  __builder2.AddComponentParameter(62, "ValidationCssClasses", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(this.GetValidationCssClass(editField.Name)));
+                  __builder2.AddComponentParameter(58, "ID", "data_" + editField.SimplifiedName + "-" + ComponentID);
+                  __builder2.AddComponentParameter(59, "Value", Record[editField.Name]);
+                  __builder2.AddComponentParameter(60, "Items", foreignKeyDefinition.Items);
+                  __builder2.AddComponentParameter(61, "IsRequired", editField.IsRequired);
+                  __builder2.AddComponentParameter(62, "ValidationCssClasses", GetValidationCssClass(editField.Name));
                   // The item's FriendlyID is stored in the record, not the item itself.
-                  __builder2.AddComponentParameter(63, "SelectedItemChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<SelectListItem>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<SelectListItem>(this, (Func<SelectListItem, Task>) (newItem => this.UpdateModel(editField.Name, (object) newItem.FriendlyID)))));
-                  __builder2.AddComponentParameter(64, "OnException", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<Exception>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Exception>(this, new Func<Exception, Task>(( Exception ex) => this.HandleExceptionAsync(ex, "Sorry, we couldn't submit the record because an error occurred!")))));
+                  __builder2.AddComponentParameter(63, "SelectedItemChanged", EventCallback.Factory.Create<SelectListItem>(this, newItem => UpdateModel(editField.Name, newItem.FriendlyID)));
+                  __builder2.AddComponentParameter(64, "OnException", EventCallback.Factory.Create<Exception>(this, ex => HandleExceptionAsync(ex, "Sorry, we couldn't submit the record because an error occurred!")));
                   __builder2.CloseComponent();
                   __builder2.AddMarkupContent(65, "\r\n                                                ");
                   __builder2.OpenComponent<FieldValidationMessage>(66);
-                  __builder2.AddComponentParameter(67, "For", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(editField.Name));
+                  __builder2.AddComponentParameter(67, "For", editField.Name);
                   __builder2.CloseComponent();
                 }
-                else if (this.IsImage(editField.Name))
+                else if (IsImage(editField.Name))
                 {
-                  __builder2.OpenComponent<TELTATRO.UI.Components.InputComponents.ImageControl>(68);
-                  __builder2.AddComponentParameter(69, "ID", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>("data_" + editField.SimplifiedName + "-" + this.ComponentID));
-                  __builder2.AddComponentParameter(70, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Record[editField.Name]));
-                  __builder2.AddComponentParameter(71, "IsRequired", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(editField.IsRequired));
-                  __builder2.AddComponentParameter(72, "ValueChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<string>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, (Func<string, Task>) (newValue => this.UpdateModel(editField.Name, (object) newValue)))));
+                  __builder2.OpenComponent<ImageControl>(68);
+                  __builder2.AddComponentParameter(69, "ID", "data_" + editField.SimplifiedName + "-" + ComponentID);
+                  __builder2.AddComponentParameter(70, "Value", Record[editField.Name]);
+                  __builder2.AddComponentParameter(71, "IsRequired", editField.IsRequired);
+                  __builder2.AddComponentParameter(72, "ValueChanged", EventCallback.Factory.Create<string>(this, newValue => UpdateModel(editField.Name, newValue)));
                   __builder2.CloseComponent();
                   __builder2.AddMarkupContent(73, "\r\n                                                ");
                   __builder2.OpenComponent<FieldValidationMessage>(74);
-                  __builder2.AddComponentParameter(75, "For", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(editField.Name));
+                  __builder2.AddComponentParameter(75, "For", editField.Name);
                   __builder2.CloseComponent();
                 }
-                else if (editField.FieldDefinition is NumberFieldDefinition fieldDefinition1)
+                else if (editField.FieldDefinition is NumberFieldDefinition numberDefinition)
                 {
-                  __builder2.OpenComponent<TELTATRO.UI.Components.InputComponents.NumberField>(76);
-                  __builder2.AddComponentParameter(77, "ID", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>("data_" + editField.SimplifiedName + "-" + this.ComponentID));
-                  __builder2.AddComponentParameter(78, "HtmlInputType", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<DataInputType>(((FieldDefinition) fieldDefinition1).InputType));
-                  __builder2.AddComponentParameter(79, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Record[editField.Name]));
-                  __builder2.AddComponentParameter(80, "Min", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Decimal?>(fieldDefinition1.MinValue));
-                  __builder2.AddComponentParameter(81, "Max", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Decimal?>(fieldDefinition1.MaxValue));
-                  __builder2.AddComponentParameter(82, "Step", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Decimal?>(fieldDefinition1.Step));
-                  __builder2.AddComponentParameter(83, "IsRequired", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(editField.IsRequired));
-                  __builder2.AddComponentParameter(84, "ValidationCssClasses", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(this.GetValidationCssClass(editField.Name)));
-                  __builder2.AddComponentParameter(85, "ValueChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<object>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, (Func<object, Task>) (newValue => this.UpdateModel(editField.Name, newValue)))));
+                  __builder2.OpenComponent<NumberField>(76);
+                  __builder2.AddComponentParameter(77, "ID", "data_" + editField.SimplifiedName + "-" + ComponentID);
+                  __builder2.AddComponentParameter(78, "HtmlInputType", numberDefinition.InputType);
+                  __builder2.AddComponentParameter(79, "Value", Record[editField.Name]);
+                  __builder2.AddComponentParameter(80, "Min", numberDefinition.MinValue);
+                  __builder2.AddComponentParameter(81, "Max", numberDefinition.MaxValue);
+                  __builder2.AddComponentParameter(82, "Step", numberDefinition.Step);
+                  __builder2.AddComponentParameter(83, "IsRequired", editField.IsRequired);
+                  __builder2.AddComponentParameter(84, "ValidationCssClasses", GetValidationCssClass(editField.Name));
+                  __builder2.AddComponentParameter(85, "ValueChanged", EventCallback.Factory.Create<object>(this, newValue => UpdateModel(editField.Name, newValue)));
                   __builder2.CloseComponent();
                   __builder2.AddMarkupContent(86, "\r\n                                                ");
                   __builder2.OpenComponent<FieldValidationMessage>(87);
-                  __builder2.AddComponentParameter(88, "For", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(editField.Name));
+                  __builder2.AddComponentParameter(88, "For", editField.Name);
                   __builder2.CloseComponent();
                 }
-                else if (editField.FieldDefinition is TextFieldDefinition fieldDefinition2)
+                else if (editField.FieldDefinition is TextFieldDefinition textDefinition)
                 {
-                  __builder2.OpenComponent<TELTATRO.UI.Components.InputComponents.TextField>(89);
-                  __builder2.AddComponentParameter(90, "ID", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>("data_" + editField.SimplifiedName + "-" + this.ComponentID));
-                  __builder2.AddComponentParameter(91, "HtmlInputType", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<DataInputType>(((FieldDefinition) fieldDefinition2).InputType));
-                  __builder2.AddComponentParameter(92, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(this.Record[editField.Name]));
-                  __builder2.AddComponentParameter(93, "IsRequired", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(editField.IsRequired));
+                  __builder2.OpenComponent<TextField>(89);
+                  __builder2.AddComponentParameter(90, "ID", "data_" + editField.SimplifiedName + "-" + ComponentID);
+                  __builder2.AddComponentParameter(91, "HtmlInputType", textDefinition.InputType);
+                  __builder2.AddComponentParameter(92, "Value", Record[editField.Name]);
+                  __builder2.AddComponentParameter(93, "IsRequired", editField.IsRequired);
                   // The integer lengths become decimals, and null stays null, so no limit is
                   // applied. For example, 5 becomes 5m.
-                  __builder2.AddComponentParameter(94, "MinLength", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Decimal?>(fieldDefinition2.MinLength.HasValue ? new Decimal?((Decimal) fieldDefinition2.MinLength.GetValueOrDefault()) : new Decimal?()));
-                  __builder2.AddComponentParameter(95, "MaxLength", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Decimal?>(fieldDefinition2.MaxLength.HasValue ? new Decimal?((Decimal) fieldDefinition2.MaxLength.GetValueOrDefault()) : new Decimal?()));
-                  __builder2.AddComponentParameter(96, "Pattern", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(fieldDefinition2.RegexPattern));
-                  __builder2.AddComponentParameter(97, "ValidationCssClasses", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(this.GetValidationCssClass(editField.Name)));
-                  __builder2.AddComponentParameter(98, "ValueChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<object>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, (Func<object, Task>) (newValue => this.UpdateModel(editField.Name, newValue)))));
+                  __builder2.AddComponentParameter(94, "MinLength", (decimal?)textDefinition.MinLength);
+                  __builder2.AddComponentParameter(95, "MaxLength", (decimal?)textDefinition.MaxLength);
+                  __builder2.AddComponentParameter(96, "Pattern", textDefinition.RegexPattern);
+                  __builder2.AddComponentParameter(97, "ValidationCssClasses", GetValidationCssClass(editField.Name));
+                  __builder2.AddComponentParameter(98, "ValueChanged", EventCallback.Factory.Create<object>(this, newValue => UpdateModel(editField.Name, newValue)));
                   __builder2.CloseComponent();
                   __builder2.AddMarkupContent(99, "\r\n                                                ");
                   __builder2.OpenComponent<FieldValidationMessage>(100);
-                  __builder2.AddComponentParameter(101, "For", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(editField.Name));
+                  __builder2.AddComponentParameter(101, "For", editField.Name);
                   __builder2.CloseComponent();
                 }
                 else if (editField.FieldDefinition is ReadOnlyTextFieldDefinition)
                 {
                   __builder2.OpenElement(102, "div");
-                  __builder2.AddAttribute(103, "class", "e-control font-weight-bold " + (this.IsOneRecord ? "mt-2 mr-2" : ""));
-                  __builder2.AddAttribute(104, "id", "data_" + editField.SimplifiedName + "-" + this.ComponentID);
-                  __builder2.AddContent(105, this.Record.GetSafeStringValue(editField.Name));
+                  __builder2.AddAttribute(103, "class", "e-control font-weight-bold " + (IsOneRecord ? "mt-2 mr-2" : ""));
+                  __builder2.AddAttribute(104, "id", "data_" + editField.SimplifiedName + "-" + ComponentID);
+                  __builder2.AddContent(105, Record.GetSafeStringValue(editField.Name));
                   __builder2.CloseElement();
                 }
                 // This closes the row opened for every non-boolean field, even when no input case
@@ -538,14 +537,14 @@ public class GenericRecordForm : ComponentBase
       }
       __builder2.CloseElement();
       __builder2.CloseElement();
-      if (!string.IsNullOrEmpty(this.SubmitButtonText))
+      if (!string.IsNullOrEmpty(SubmitButtonText))
       {
         __builder2.OpenElement(106, "div");
-        __builder2.AddAttribute(107, "class", "px-0 " + (this.IsOneRecord ? "flex-column float-right" : ""));
+        __builder2.AddAttribute(107, "class", "px-0 " + (IsOneRecord ? "flex-column float-right" : ""));
         __builder2.OpenElement(108, "div");
         __builder2.AddAttribute(109, "class", "d-flex justify-content-end");
         // The cancel button is hidden in the single-field layout, even when text is given.
-        if (!string.IsNullOrEmpty(this.PreviousCancelButtonText) && !this.IsOneRecord)
+        if (!string.IsNullOrEmpty(PreviousCancelButtonText) && !IsOneRecord)
         {
           __builder2.OpenElement(110, "div");
           __builder2.AddAttribute(111, "class", "flex-column");
@@ -553,9 +552,9 @@ public class GenericRecordForm : ComponentBase
           // As a reset button, it also clears the browser's form inputs before the host's handler
           // runs.
           __builder2.AddAttribute(113, "type", "reset");
-          __builder2.AddAttribute<MouseEventArgs>(114, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, new Func<MouseEventArgs, Task>(this.HandlePreviousCancelClicked)));
+          __builder2.AddAttribute(114, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandlePreviousCancelClicked));
           __builder2.AddAttribute(115, "class", "btn btn-link btn-sm b3-btn-cancel");
-          __builder2.AddContent(116, this.PreviousCancelButtonText);
+          __builder2.AddContent(116, PreviousCancelButtonText);
           __builder2.CloseElement();
           __builder2.CloseElement();
         }
@@ -565,8 +564,8 @@ public class GenericRecordForm : ComponentBase
         __builder2.AddAttribute(120, "type", "submit");
         // The "disabled" class only changes the look and does not set the disabled attribute. A
         // click still submits, and HandleValidSubmit validates again before saving.
-        __builder2.AddAttribute(121, "class", "btn btn-primary btn-sm mx-1 b3-btn-submit" + (this.IsFormValid ? "" : " disabled") + (this.IsOneRecord ? " mt-1" : ""));
-        __builder2.AddContent(122, this.SubmitButtonText);
+        __builder2.AddAttribute(121, "class", "btn btn-primary btn-sm mx-1 b3-btn-submit" + (IsFormValid ? "" : " disabled") + (IsOneRecord ? " mt-1" : ""));
+        __builder2.AddContent(122, SubmitButtonText);
         __builder2.CloseElement();
         __builder2.CloseElement();
         __builder2.CloseElement();
