@@ -11,8 +11,6 @@ using TELTATRO.UI.Core.Model;
 using System.Linq;
 using Syncfusion.Blazor.DropDowns;
 using System.Collections.Generic;
-using static System.Net.Mime.MediaTypeNames;
-using Microsoft.Win32;
 using System;
 using System.Threading.Tasks;
 

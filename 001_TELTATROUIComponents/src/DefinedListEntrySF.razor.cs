@@ -68,7 +68,7 @@ public class DefinedListEntrySF : ComponentBase
         {
             // The query may return null; an empty row set then yields an empty list rather than an
             // exception.
-            var rows = await DataListQuery!.GetByFieldValue(DataStoreName, DataListName, "DefinedListType", DefinedListType) ?? Array.Empty<global::System.Collections.Generic.IDictionary<string, object>>();
+            var rows = await DataListQuery!.GetByFieldValue(DataStoreName, DataListName, "DefinedListType", DefinedListType) ?? Array.Empty<IDictionary<string, object>>();
 
             // Rows without a value are dropped; the rest sort by sort number, ties broken by
             // description, so 2 "Beta" precedes 2 "Gamma" and both follow 1 "Zeta".

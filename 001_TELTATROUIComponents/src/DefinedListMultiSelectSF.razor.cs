@@ -114,23 +114,22 @@ public class DefinedListMultiSelectSF : ComponentBase
             StateHasChanged();
 
             var itemsRaw = string.IsNullOrWhiteSpace(DefinedListType)
-                ? Array.Empty<global::System.Collections.Generic.IDictionary<string, object>>()
+                ? Array.Empty<IDictionary<string, object>>()
                 : await DataListQuery!.GetByFieldValue(DataStoreName, _dataListName, "DefinedListType", DefinedListType);
 
             // Sort by 2-part key (stable on ties), then project.
-            _items = itemsRaw
-                .Select(definedListItem => new { definedListItem, definedListSort = definedListItem.GetSafeIntValue("DefinedListSort") })
-                .Select(d => new { d, definedListDescription = d.definedListItem.GetSafeStringValue("DefinedListDescription") })
-                .OrderBy(d => d.d.definedListSort)
-                .ThenBy(d => d.definedListDescription)
-                .Select(d => new DefinedListItem
-                {
-                    ID = d.d.definedListItem.GetSafeStringValue("_id"),
-                    DefinedListValue = d.d.definedListItem.GetSafeStringValue("DefinedListValue"),
-                    DefinedListDescription = d.definedListDescription,
-                    DefinedListType = d.d.definedListItem.GetSafeStringValue("DefinedListType"),
-                    DefinedListSort = d.d.definedListSort
-                })
+            _items = (from definedListItem in itemsRaw
+                      let definedListSort = definedListItem.GetSafeIntValue("DefinedListSort")
+                      let definedListDescription = definedListItem.GetSafeStringValue("DefinedListDescription")
+                      orderby definedListSort, definedListDescription
+                      select new DefinedListItem
+                      {
+                          ID = definedListItem.GetSafeStringValue("_id"),
+                          DefinedListValue = definedListItem.GetSafeStringValue("DefinedListValue"),
+                          DefinedListDescription = definedListDescription,
+                          DefinedListType = definedListItem.GetSafeStringValue("DefinedListType"),
+                          DefinedListSort = definedListSort
+                      })
                 .ToList();
 
             // Offer each stored value that is missing from the list as a no longer offered entry.

@@ -11,6 +11,7 @@ using TELTATRO.UI.Core.Model;
 using Syncfusion.Blazor.DropDowns;
 using Humanizer;
 using Syncfusion.Blazor.Buttons;
+using System.Linq.Expressions;
 
 namespace TELTATRO.UI.Components
 {
@@ -238,11 +239,11 @@ namespace TELTATRO.UI.Components
                         // Humanize turns "SizeLarge" into "Size large". The blank entry added when
                         // there is no placeholder has no GroupByField, so it becomes a null
                         // category.
-                        var _definedListValue = item1.GroupByField?.Split("_")[0];
-                        if (!_items1.Any(x => x.DefinedListValue == _definedListValue))
+                        var category = item1.GroupByField?.Split("_")[0];
+                        if (!_items1.Any(x => x.DefinedListValue == category))
                         {
-                            item1.DefinedListValue = _definedListValue;
-                            item1.DefinedListDescription = _definedListValue?.Humanize();
+                            item1.DefinedListValue = category;
+                            item1.DefinedListDescription = category?.Humanize();
                             _items1.Add(item1);
                         }
                     }
@@ -283,11 +284,11 @@ namespace TELTATRO.UI.Components
                             // The item part is the text after the first underscore. Every entry in
                             // the chosen category needs an underscore in its GroupByField value,
                             // or the whole second list fails.
-                            var _definedListValue = item2.GroupByField?.Split("_")[1];
-                            if (!_items2.Any(x => x.DefinedListValue == _definedListValue))
+                            var itemValue = item2.GroupByField?.Split("_")[1];
+                            if (!_items2.Any(x => x.DefinedListValue == itemValue))
                             {
-                                item2.DefinedListValue = _definedListValue;
-                                item2.DefinedListDescription = _definedListValue.Humanize();
+                                item2.DefinedListValue = itemValue;
+                                item2.DefinedListDescription = itemValue.Humanize();
                                 _items2.Add(item2);
                             }
                         }
@@ -377,7 +378,7 @@ namespace TELTATRO.UI.Components
 
                     if (_items1 is not null)
                     {
-                        __builder.OpenComponent<global::Syncfusion.Blazor.DropDowns.SfComboBox<string, TELTATRO.UI.Core.Model.DefinedListItem>>(4);
+                        __builder.OpenComponent<SfComboBox<string, DefinedListItem>>(4);
                         __builder.AddAttribute(5, "Placeholder", PlaceHolder1Text);
                         __builder.AddAttribute(6, "DataSource", _items1);
                         __builder.AddAttribute(7, "AllowFiltering", true);
@@ -385,15 +386,15 @@ namespace TELTATRO.UI.Components
                         __builder.AddAttribute(9, "Value", _selectedItem1Value);
                         // The two-way binding keeps the field in sync, while the ValueChange event
                         // below rebuilds the lists and reports the value.
-                        __builder.AddAttribute(10, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _selectedItem1Value = __value, _selectedItem1Value));
-                        __builder.AddAttribute(11, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => _selectedItem1Value));
+                        __builder.AddAttribute(10, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _selectedItem1Value = value));
+                        __builder.AddAttribute(11, "ValueExpression", (Expression<Func<string>>)(() => _selectedItem1Value));
                         __builder.AddAttribute(12, "ChildContent", (RenderFragment)(__builder2 =>
                         {
-                            __builder2.OpenComponent<global::Syncfusion.Blazor.DropDowns.ComboBoxEvents<string, TELTATRO.UI.Core.Model.DefinedListItem>>(13);
-                            __builder2.AddAttribute(14, "ValueChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Syncfusion.Blazor.DropDowns.ChangeEventArgs<string, TELTATRO.UI.Core.Model.DefinedListItem>>(this, ChangeComboBoxItem1));
+                            __builder2.OpenComponent<ComboBoxEvents<string, DefinedListItem>>(13);
+                            __builder2.AddAttribute(14, "ValueChange", EventCallback.Factory.Create<ChangeEventArgs<string, DefinedListItem>>(this, ChangeComboBoxItem1));
                             __builder2.CloseComponent();
                             __builder2.AddMarkupContent(15, "\n                ");
-                            __builder2.OpenComponent<global::Syncfusion.Blazor.DropDowns.ComboBoxFieldSettings>(16);
+                            __builder2.OpenComponent<ComboBoxFieldSettings>(16);
                             __builder2.AddAttribute(17, "Text", "DefinedListDescription");
                             __builder2.AddAttribute(18, "Value", "DefinedListValue");
                             __builder2.CloseComponent();
@@ -408,7 +409,7 @@ namespace TELTATRO.UI.Components
 
                     if (_items2 is not null)
                     {
-                        __builder.OpenComponent<global::Syncfusion.Blazor.DropDowns.SfComboBox<string, TELTATRO.UI.Core.Model.DefinedListItem>>(22);
+                        __builder.OpenComponent<SfComboBox<string, DefinedListItem>>(22);
                         __builder.AddAttribute(23, "Placeholder", string.IsNullOrEmpty(_selectedItem1Value) ? PlaceHolder2TextBefore : PlaceHolder2TextAfter);
                         __builder.AddAttribute(24, "DataSource", _items2);
                         __builder.AddAttribute(25, "AllowFiltering", true);
@@ -417,15 +418,15 @@ namespace TELTATRO.UI.Components
                         // category is chosen.
                         __builder.AddAttribute(27, "Enabled", !string.IsNullOrEmpty(_selectedItem1Value));
                         __builder.AddAttribute(28, "Value", _selectedItem2Value);
-                        __builder.AddAttribute(29, "ValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _selectedItem2Value = __value, _selectedItem2Value));
-                        __builder.AddAttribute(30, "ValueExpression", (System.Linq.Expressions.Expression<Func<string>>)(() => _selectedItem2Value));
+                        __builder.AddAttribute(29, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _selectedItem2Value = value));
+                        __builder.AddAttribute(30, "ValueExpression", (Expression<Func<string>>)(() => _selectedItem2Value));
                         __builder.AddAttribute(31, "ChildContent", (RenderFragment)(__builder2 =>
                         {
-                            __builder2.OpenComponent<global::Syncfusion.Blazor.DropDowns.ComboBoxEvents<string, TELTATRO.UI.Core.Model.DefinedListItem>>(32);
-                            __builder2.AddAttribute(33, "ValueChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Syncfusion.Blazor.DropDowns.ChangeEventArgs<string, TELTATRO.UI.Core.Model.DefinedListItem>>(this, ChangeComboBoxItem2));
+                            __builder2.OpenComponent<ComboBoxEvents<string, DefinedListItem>>(32);
+                            __builder2.AddAttribute(33, "ValueChange", EventCallback.Factory.Create<ChangeEventArgs<string, DefinedListItem>>(this, ChangeComboBoxItem2));
                             __builder2.CloseComponent();
                             __builder2.AddMarkupContent(34, "\n                ");
-                            __builder2.OpenComponent<global::Syncfusion.Blazor.DropDowns.ComboBoxFieldSettings>(35);
+                            __builder2.OpenComponent<ComboBoxFieldSettings>(35);
                             __builder2.AddAttribute(36, "Text", "DefinedListDescription");
                             __builder2.AddAttribute(37, "Value", "DefinedListValue");
                             __builder2.CloseComponent();

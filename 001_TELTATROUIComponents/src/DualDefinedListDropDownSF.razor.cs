@@ -142,7 +142,7 @@ namespace TELTATRO.UI.Components
                         // as the default while no Value is set.
                         if (Value?.ToString() == definedListItem.GetSafeStringValue("DefinedListValue")) isSelected = true;
 
-                        bool isDefaultValue = ((definedListItem.GetSafeBooleanValue("DefinedListDefault") == true) ? true : false);
+                        bool isDefaultValue = definedListItem.GetSafeBooleanValue("DefinedListDefault") == true;
 
                         _allItems.Add(new Model.DefinedListItem
                         {

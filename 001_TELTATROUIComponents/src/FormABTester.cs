@@ -16,7 +16,7 @@ public partial class FormABTester : ComponentBase, IAsyncDisposable
     private string _assignedVersion;
 
     [Inject]
-    private NavigationManager _navigationManager { get; set; } = null!;
+    private NavigationManager NavigationManager { get; set; } = null!;
     [Inject]
     private IJSRuntime JSRuntime { get; set; } = null!;
     private CookieHelperJsModule _cookieHelperJsModule = null!;
@@ -84,10 +84,9 @@ public partial class FormABTester : ComponentBase, IAsyncDisposable
             _cookieHelperJsModule = new CookieHelperJsModule(JSRuntime);
             await _cookieHelperJsModule.LoadJsModule();
             
-            var currentUri = new Uri(_navigationManager.Uri);
+            var currentUri = new Uri(NavigationManager.Uri);
             var currentUriQueryValues = QueryHelpers.ParseQuery(currentUri.Query);
-            var forcedVersion = new Microsoft.Extensions.Primitives.StringValues();
-            currentUriQueryValues.TryGetValue(ForceFormVersionParameterName, out forcedVersion);
+            currentUriQueryValues.TryGetValue(ForceFormVersionParameterName, out var forcedVersion);
         
             if (forcedVersion.IsNullOrEmpty())
             {

@@ -16,10 +16,10 @@ namespace TELTATRO.UI.Components.InputComponents
         {
             // The field counts as invalid whenever it has any validation message, whether or not
             // it has been modified.
-            bool isModified = editContext.GetValidationMessages(fieldIdentifier).Any();
+            bool hasValidationMessages = editContext.GetValidationMessages(fieldIdentifier).Any();
 
             // An empty string means no extra class is added for valid or untouched fields.
-            return (isModified) ? "is-invalid" : "";
+            return hasValidationMessages ? "is-invalid" : "";
         }
     }
 }

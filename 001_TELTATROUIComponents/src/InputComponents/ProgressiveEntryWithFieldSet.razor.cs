@@ -26,7 +26,7 @@ namespace TELTATRO.UI.Components.InputComponents
         /// </summary>
         private string? DefaultPatternSpec =>
             (InputParameter.InputType == Core.Model.DataInputType.Number && InputParameter.MaxLength.GetValueOrDefault() > 0)
-                ? $@"/^-?\d+\.?\d*$/"
+                ? @"/^-?\d+\.?\d*$/"
                 : string.Empty;
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace TELTATRO.UI.Components.JsModules
     /// </summary>
     internal class CookieHelperJsModule : JsModule
     {
-        public override string ModulePath => $"./_content/TELTATRO.UI.Components/cookieHelper.js";
+        public override string ModulePath => "./_content/TELTATRO.UI.Components/cookieHelper.js";
 
         public CookieHelperJsModule(IJSRuntime jsRuntime) : base(jsRuntime)
         {

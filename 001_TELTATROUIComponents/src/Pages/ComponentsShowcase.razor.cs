@@ -31,15 +31,16 @@ public partial class ComponentsShowcase : ComponentBase
 
     protected override void OnInitialized()
     {
-        // Age bounds for the sample number field; the record's age of 36 falls inside them.
+        // Upper bound and step for the sample number field; the record's age of 36 falls inside
+        // the bounds.
         const int MaxAge = 120;
-        const int MinAge = 1;
+        const int AgeStep = 1;
 
         var nameField = new TextFieldDefinition("FirstName", DataInputType.Text, null, 50, null, null, false);
-        var ageField = new NumberFieldDefinition("Age", 0m, MaxAge, MinAge, false, null);
+        var ageField = new NumberFieldDefinition("Age", 0m, MaxAge, AgeStep, false, null);
 
-        // Outer array is rows, inner array is the fields shown side by side in that row; the view
-        // below reuses the same definitions so both show matching fields.
+        // Each inner array is one column of fields; the view below reuses the same definitions so
+        // both show matching fields.
         _editFields = new GenericEditFieldModel[][]
         {
             new[]
