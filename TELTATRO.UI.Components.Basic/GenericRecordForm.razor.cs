@@ -260,10 +260,9 @@ public partial class GenericRecordForm : ComponentBase
        IsFormValid = !errors.Any();
     }
 
-    private String GetValidationCssClass(string columnName)
+    private string GetValidationCssClass(string columnName)
     {
-        String[] cssClasses = {editContext.FieldCssClass(editContext.Field(columnName))};
-        return String.Join(" ", cssClasses);
+        return editContext.FieldCssClass(editContext.Field(columnName));
     }
 
     protected bool ShowReloadError;
