@@ -223,22 +223,22 @@ namespace TELTATRO.UI.Components
                 {
 
                     // Loop through all the items and build the item1 list using the first part of the 2 part group value.
-                    foreach (Model.DefinedListItem dropdownItem1 in _allItems)
+                    foreach (Model.DefinedListItem sourceItem in _allItems)
                     {
                         // Copied so that overwriting the value and description does not change
                         // _allItems, which each later bind reads again.
-                        var item = dropdownItem1.DeepCopy();
+                        var item = sourceItem.DeepCopy();
 
                         // Split the GroupByField on "_" and take the first part of the value.
-                        string? definedListValue1 = item.GroupByField?.Split("_")[0];
+                        string? category = item.GroupByField?.Split("_")[0];
                         
                         // Only the first item of each group in sort order is kept, so "North_East"
                         // and "North_West" give one "North" entry.
-                        if (!_items1.Any(x => x.DefinedListValue == definedListValue1))
+                        if (!_items1.Any(x => x.DefinedListValue == category))
                         {
-                            item.DefinedListValue = definedListValue1!;
+                            item.DefinedListValue = category!;
                             // Humanize turns e.g. "SomeGroup" into "Some group".
-                            item.DefinedListDescription = definedListValue1?.Humanize();
+                            item.DefinedListDescription = category?.Humanize();
                             _items1.Add(item);
                         }
                     }
@@ -284,11 +284,11 @@ namespace TELTATRO.UI.Components
                         if (definedListValue == _selectedItem1Value)
                         {
                             // Split the GroupByField on "_" and take the second part of the value.
-                            string? definedListValue2 = tempItem.GroupByField?.Split("_")[1];
-                            if (!_items2.Any(x => x.DefinedListValue == definedListValue2))
+                            string? itemValue = tempItem.GroupByField?.Split("_")[1];
+                            if (!_items2.Any(x => x.DefinedListValue == itemValue))
                             {
-                                tempItem.DefinedListValue = definedListValue2!;
-                                tempItem.DefinedListDescription = definedListValue2!.Humanize();
+                                tempItem.DefinedListValue = itemValue!;
+                                tempItem.DefinedListDescription = itemValue!.Humanize();
                                 _items2.Add(tempItem);
                             }
                         }
