@@ -172,8 +172,12 @@ public class DefinedListTests(CrudServiceFixture crud) : BlickTestContext(crud.S
     {
         var cut = Render<DefinedListDropDownSF>(p => p.Add(l => l.DataStoreName, Demo).Add(l => l.DefinedListType, "Country")
             .Add(l => l.Value, "CA").Add(l => l.SelectedItemChanged, _picked.Add));
-        cut.WaitForAssertion(() => Assert.Equal(["CA"], _picked.Select(i => i.DefinedListValue)), Wait);
-        Assert.Equal("CA", cut.Find("select").GetAttribute("value"));
+        // The pick is reported before the rebuild re-renders, so both are awaited.
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Equal(["CA"], _picked.Select(i => i.DefinedListValue));
+            Assert.Equal("CA", cut.Find("select").GetAttribute("value"));
+        }, Wait);
 
         cut.Render(p => p.Add(l => l.DataStoreName, Demo).Add(l => l.DefinedListType, "Country").Add(l => l.Value, null)
             .Add(l => l.AllowDefaultValueSelection, false));
